@@ -1,0 +1,149 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+using QuaraRex.Views.Vehicle;
+using QuaraRex.Model;
+using QuaraRex.ViewModels;
+
+
+namespace QuaraRex.Views
+{
+    /// <summary>
+    /// Interaction logic for WorkToDoDetailsDlg.xaml
+    /// </summary>
+    public partial class WorkToDoDetailsDlg : Window
+    {
+        /// <summary>
+        /// Set nowhere in this file; the Search Part Number button has no handler here.
+        /// </summary>
+        bool _partNumberSelected = false;
+        DispatcherTimer _refreshTimer;
+        VehicleDetailViewModel _vehicle;
+        CustomerDetail _customer;
+        public WorkToDoDetailsDlg()
+        {
+            InitializeComponent();
+
+            // One-shot timer: the row edit event fires before the edited values reach the bound
+            // WorkDetail, so the totals are recomputed about 100 ms later, once the edit has been
+            // committed.
+            _refreshTimer = new DispatcherTimer();
+            _refreshTimer.Tick += new EventHandler(OnCalculateTimer);
+            _refreshTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
+        }
+
+        public WorkToDoDetailsDlg(VehicleDetailViewModel vehicle,string workNumber)
+            : this(vehicle.VehicleID,vehicle.CustomerID, workNumber)
+        {
+
+
+
+
+        }
+
+        /// <summary>
+        /// The view model is loaded first so the grid has its items before the first totals pass.
+        /// </summary>
+        public WorkToDoDetailsDlg(int vehicleId,int customerId, string workNumber)
+            : this()
+        {
+            ViewModel.UpdateWorkDetails(vehicleId,customerId,workNumber);
+            
+            CalculateTotalPrice();
+        }
+        void OnApplyClick(object sender, RoutedEventArgs e)
+        {
+            ViewModel.SaveWorkDetails();
+        }
+
+        #region UI Interface
+
+        /// <summary>
+        /// OK saves through the same path as Apply, then closes; Cancel closes without saving.
+        /// </summary>
+        void OnOkClick(object sender, RoutedEventArgs e)
+        {
+
+            OnApplyClick(sender, e);
+            Close();
+
+        }
+        void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+
+        void OnDataGridCellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+
+
+        }
+        /// <summary>
+        /// Restarting the timer on every row edit delays the recalculation rather than running it
+        /// once per edit.
+        /// </summary>
+        void OnDataGridRowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
+        {
+            _refreshTimer.Start();
+        }
+        #endregion
+        void OnCalculateTimer(object sender, EventArgs e)
+        {
+            try
+            {
+                // Stopped first so each row edit produces one recalculation.
+                _refreshTimer.Stop();
+                CalculateTotalPrice();
+                // Lets command CanExecute states catch up with the new totals.
+                CommandManager.InvalidateRequerySuggested();
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+        /// <summary>
+        /// Sums price times quantity for every grid item, and VAT per item at its own percentage;
+        /// items with zero or negative VAT add nothing to the VAT total. For example, qty 2 at
+        /// 10.00 with VAT 20 gives cost 20.00, VAT 4.00 and total 24.00. Figures use invariant
+        /// culture, so the decimal point is always a full stop.
+        /// </summary>
+        void CalculateTotalPrice()
+        {
+            try
+            {
+                double costTotal = 0;
+                double VatTotal = 0;
+                foreach (WorkDetail item in _dataGrid.Items.SourceCollection)
+                {
+                    double itemTotal = item.UnitPrice * item.Qty;
+                    costTotal += itemTotal;
+                    if (item.VAT > 0) VatTotal += (itemTotal * item.VAT / 100.0);
+                }
+
+                _txtCostPrice.Text = costTotal.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                _txtVat.Text = VatTotal.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                // The sum is rounded before display so the total matches the two-decimal cost and
+                // VAT shown beside it.
+                _txtTotal.Text = Math.Round(costTotal + VatTotal, 2).ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                InvalidateVisual();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+
+        QuaraRex.ViewModels.WorkToDoDetailsViewModel ViewModel
+        {
+            get
+            {
+                return DataContext as QuaraRex.ViewModels.WorkToDoDetailsViewModel;
+            }
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CynoRel
+{
+	public class AttachedProperties
+	{
+		/// <summary>
+		/// Defaults to -1 until HasBindableLineCount is set true on a TextBox.
+		/// </summary>
+		public static readonly DependencyProperty BindableLineCountProperty =
+		DependencyProperty.RegisterAttached("BindableLineCount", typeof(int), typeof(SkinEditorView),
+		new UIPropertyMetadata(-1));
+
+		public static readonly DependencyProperty HasBindableLineCountProperty =
+		DependencyProperty.RegisterAttached("HasBindableLineCount", typeof(bool), typeof(SkinEditorView),
+		new UIPropertyMetadata(false, OnHasBindableLineCountChanged));
+
+		public static int GetBindableLineCount(DependencyObject obj)
+		{
+			return (int)obj.GetValue(BindableLineCountProperty);
+		}
+
+		public static void SetBindableLineCount(DependencyObject obj, int value)
+		{
+			obj.SetValue(BindableLineCountProperty, value);
+		}
+
+		public static int BindableLineCount { get; set; }
+
+		public static bool GetHasBindableLineCount(DependencyObject obj)
+		{
+			return (bool)obj.GetValue(HasBindableLineCountProperty);
+		}
+
+		public static void SetHasBindableLineCount(DependencyObject obj, bool value)
+		{
+			obj.SetValue(HasBindableLineCountProperty, value);
+		}
+
+		/// <summary>
+		/// The target must be a TextBox; the cast throws for any other element. Turning the flag on
+		/// pushes the current line count and subscribes to SizeChanged; turning it off
+		/// unsubscribes.
+		/// </summary>
+		static void OnHasBindableLineCountChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+		{
+			TextBox box = (TextBox)o;
+			if ((e.NewValue as bool?) == true)
+			{
+				box.SetValue(BindableLineCountProperty, box.LineCount);
+				box.SizeChanged += box_SizeChanged;
+			}
+			else
+			{
+				box.SizeChanged -= box_SizeChanged;
+			}
+		}
+
+		/// <summary>
+		/// Line count is refreshed only on size changes, so wrapping changes that do not resize the
+		/// box are not reflected.
+		/// </summary>
+		static void box_SizeChanged(object sender, SizeChangedEventArgs e)
+		{
+			TextBox box = (TextBox)sender;
+			box.SetValue(BindableLineCountProperty, box.LineCount);
+		}
+	}
+}
