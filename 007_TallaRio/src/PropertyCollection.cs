@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace TallaRio
@@ -29,15 +30,15 @@ namespace TallaRio
         protected bool IgnorePropertyChange { get; set; }  
 		protected bool HasPropertyChanged { get; set; }
 		protected static bool PreventPropertyChange { get; set; }
-		protected int GetInt(string property)
+		protected int GetInt([CallerMemberName] string property = null)
 		{
 			return GetValue<int>(property);
 		}
-		protected string Getstring(string property)
+		protected string Getstring([CallerMemberName] string property = null)
 		{
 			return GetValue<string>(property);
 		}
-		protected T GetValue<T>(string property)
+		protected T GetValue<T>([CallerMemberName] string property = null)
 		{
 			// A missing key gives default, e.g. 0 for int; a stored value of another type makes
 			// the cast throw.
@@ -55,6 +56,10 @@ namespace TallaRio
 			}
 			this[property] = value;
 			NotifyPropertyChanged(property);
+		}
+		protected void SetValue(object value, [CallerMemberName] string property = null)
+		{
+			SetValue<object>(property, value);
 		}
 
         /// <summary>

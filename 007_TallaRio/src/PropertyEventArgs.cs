@@ -1,0 +1,13 @@
+using System;
+
+namespace TallaRio
+{
+    public class PropertyEventArgs : EventArgs
+    {
+        public PropertyEventArgs(object value)
+        {
+            Value = value;
+        }
+        public object Value { get; private set; }
+    }
+}
