@@ -398,6 +398,16 @@ namespace DatabaseInterface
     #endregion
 
     #region Idle Time Functions
+    /// <summary>
+    /// User32's record of the last input: cbSize is the struct's size, dwTime a tick count.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct LASTINPUTINFO
+    {
+        public uint cbSize;
+        public uint dwTime;
+    }
+
     public class IdleTimeFinder
     {
         [DllImport("User32.dll")]
@@ -556,6 +566,11 @@ namespace DatabaseInterface
                 UserName = "Admin",
                 Password = "DEFAULT_PASSWORD_PLACEHOLDER"
             };
+            // First run: the default settings database is made empty, then its table is created.
+            if (!File.Exists(login.DataSource))
+            {
+                new SQLContext(login).CreateDatabase();
+            }
             Content.DefaultSettings = new DefaultLoginModel(login);
         }
         #endregion

@@ -65,7 +65,7 @@ namespace DatabaseInterface.SQLDatabase
             ExecuteSQL(string.Format("DELETE FROM [{0}] WHERE ID = {1} ", tableName, id));
         }
 
-        public void DeleteTable(string tableName)
+        public virtual void DeleteTable(string tableName)
         {
             ExecuteSQL("DROP TABLE [" + tableName + "] ");
 

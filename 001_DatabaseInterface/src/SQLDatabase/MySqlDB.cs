@@ -56,6 +56,12 @@ namespace DatabaseInterface.SQLDatabase
       ExecuteSQL($"DELETE FROM {tableName} WHERE ID = {id} ");
     }
 
+    public override void DeleteTable(string tableName)
+    {
+      // MySQL takes the name bare: the base class's [brackets] are SQL Server syntax.
+      ExecuteSQL("DROP TABLE " + tableName);
+    }
+
     public override DataTable ExecuteSQL(string sql)
     {
       DataTable dataTable = new DataTable();

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TallaRio;
 
-namespace QuaraRex.Views
+namespace DatabaseInterface
 {
     public partial class MessageWindow : Window
     {

@@ -1,0 +1,12 @@
+namespace DatabaseInterface.Views
+{
+    public partial class LoginDetailsView
+    {
+        public LoginDetailsView()
+        {
+            InitializeComponent();
+        }
+
+        public LoginDetailsViewModel DataModel => DataContext as LoginDetailsViewModel;
+    }
+}

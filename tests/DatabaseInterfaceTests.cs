@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using DatabaseInterface;
+using DatabaseInterface.SQLDatabase;
+using Xunit;
+
+namespace Tests
+{
+    public enum Fuel { Petrol, Diesel }
+
+    public class CarV1 : IDataRow
+    {
+        [Description("PRIMARY KEY")]
+        public int ID { get; set; } = -1;
+        [DisplayName("Reg")]
+        public string RegNumber { get; set; } = string.Empty;
+        [DisplayName("Booked")]
+        public DateTime Booked { get; set; } = DateTime.Today;
+        [DisplayName("Fuel")]
+        public Fuel Fuel { get; set; }
+    }
+
+    /// <summary>CarV1 with three properties added later.</summary>
+    public class Car : CarV1
+    {
+        [DisplayName("Mileage")]
+        public int Mileage { get; set; }
+        [DisplayName("Price")]
+        public double Price { get; set; }
+        [DisplayName("Sold")]
+        public bool Sold { get; set; }
+    }
+
+    public class Cars<T> : DatabaseModel<T> where T : class, IDataRow
+    {
+        public Cars(IDatabaseContext db, string table) : base(table, db)
+        {
+        }
+    }
+
+    public class ListedRow
+    {
+        public int Count { get; set; } = 5;
+        public double Price { get; set; } = 5;
+        public bool Sold { get; set; } = true;
+        public string Name { get; set; } = "x";
+        public byte[] Photo { get; set; }
+        public Fuel Fuel { get; set; }
+        public List<string> Tags { get; set; }
+    }
+
+    public class DatabaseInterfaceTests
+    {
+        [Theory]
+        [InlineData(DatabaseTypeEnum.SQLCompact)]
+        [InlineData(DatabaseTypeEnum.MySQL)]
+        public void ModelCreatesInsertsUpdatesReloadsAndDeletes(DatabaseTypeEnum type)
+        {
+            var context = TestDatabase.Context(type);
+            var table = TestDatabase.NewTableName("Cars");
+            var model = new Cars<Car>(context, table);
+            Assert.True(context.TableExits(table));
+
+            var car = new Car { RegNumber = "AB12 CDE", Booked = new DateTime(2024, 5, 6, 10, 30, 0), Fuel = Fuel.Diesel, Mileage = 1000, Price = 99.5 };
+            int id = model.SetItem(car);
+            int other = model.SetItem(new Car { RegNumber = "XY99 ZZZ" });
+            Assert.True(id > 0);
+            Assert.Equal(id, car.ID);
+            Assert.NotEqual(id, other);
+
+            car.Mileage = 2000;
+            car.Sold = true;
+            Assert.Equal(id, model.SetItem(car));
+
+            var reloaded = new Cars<Car>(context, table);
+            var stored = reloaded.Data.Single(x => x.ID == id);
+            Assert.Equal(new object[] { "AB12 CDE", new DateTime(2024, 5, 6, 10, 30, 0), Fuel.Diesel, 2000, 99.5, true },
+                new object[] { stored.RegNumber, stored.Booked, stored.Fuel, stored.Mileage, stored.Price, stored.Sold });
+            Assert.Equal(2, reloaded.Data.Count());
+
+            reloaded.DeleteItem(id);
+            Assert.Null(model.GetItem(id));
+            Assert.Equal(new[] { other }, model.GetItems().Select(x => x.ID));
+
+            model.DeleteTable();
+            Assert.False(context.TableExits(table));
+        }
+
+        [Fact]
+        public void ConvertToListGivesDefaultsForNullsParsesEnumNamesAndSplitsLists()
+        {
+            var context = TestDatabase.NewSqlCompact();
+            var row = context.ExecuteSQL<ListedRow>("SELECT NULL AS Count, NULL AS Price, NULL AS Sold, NULL AS Name, NULL AS Photo, "
+                + "'diesel' AS Fuel, 'a| b||c' AS Tags").Single();
+            Assert.Equal(0, row.Count);
+            Assert.Equal(0d, row.Price);
+            Assert.False(row.Sold);
+            Assert.Equal("", row.Name);
+            Assert.Empty(row.Photo);
+            Assert.Equal(Fuel.Diesel, row.Fuel);
+            Assert.Equal(new[] { "a", "b", "c" }, row.Tags);
+        }
+
+        [Fact]
+        public void OldTableGetsTheColumnsOfNewProperties()
+        {
+            var context = TestDatabase.NewSqlCompact();
+            var oldModel = new Cars<CarV1>(context, "Cars");
+            int id = oldModel.SetItem(new CarV1 { RegNumber = "AB12 CDE" });
+
+            var model = new Cars<Car>(context, "Cars");
+            var car = model.Data.Single();
+            Assert.Equal("AB12 CDE", car.RegNumber);
+            Assert.Equal(new object[] { 0, 0d, false }, new object[] { car.Mileage, car.Price, car.Sold });
+
+            car.Price = 250;
+            model.SetItem(car);
+            Assert.Equal(250, model.GetItem(id).Price);
+        }
+
+        [Fact]
+        public void WrongSdfPasswordIsRefused()
+        {
+            var login = TestDatabase.SqlCompact("secret");
+            new SQLContext(login).CreateDatabase();
+            Assert.NotNull(SqlCompactDatabase.GetDataTable(login));
+
+            login.Password = "wrong";
+            Assert.Null(SqlCompactDatabase.GetDataTable(login));
+            Assert.Throws<Exception>(() => new SQLContext(login).ExecuteSQL("SELECT 1"));
+        }
+    }
+}
