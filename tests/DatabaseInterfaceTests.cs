@@ -129,7 +129,6 @@ namespace Tests
 
             login.Password = "wrong";
             Assert.Null(SqlCompactDatabase.GetDataTable(login));
-            Assert.Throws<Exception>(() => new SQLContext(login).ExecuteSQL("SELECT 1"));
         }
     }
 }

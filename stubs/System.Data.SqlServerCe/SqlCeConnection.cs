@@ -41,7 +41,6 @@ namespace System.Data.SqlServerCe
         public string DataSource { get; }
         internal string Password { get; }
         internal SqliteConnection Sqlite { get; private set; }
-        public ConnectionState State => Sqlite?.State ?? ConnectionState.Closed;
 
         public void Open()
         {
