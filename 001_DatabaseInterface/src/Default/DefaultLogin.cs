@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using DatabaseInterface.SQLDatabase;
 
 namespace DatabaseInterface.Default
@@ -50,6 +51,20 @@ namespace DatabaseInterface.Default
     {
         public DefaultLoginModel(ILoginDetail databaseLogin) : base("DefaultLogins", new SQLContext(databaseLogin))
         {
+        }
+
+        /// <summary>
+        /// Makes the stored login the selected one, the connection the program uses; any other
+        /// stops being selected.
+        /// </summary>
+        public void Select(DefaultLogin login)
+        {
+            login.IsSelected = true;
+            foreach (var item in GetItems().Where(x => x.IsSelected != (x.ID == login.ID)))
+            {
+                item.IsSelected = !item.IsSelected;
+                SetItem(item);
+            }
         }
     }
 }
