@@ -75,7 +75,7 @@ namespace DatabaseInterface.Views
                     Username = dialog.DataModel.UserName,
                     Password = dialog.DataModel.Password,
                     ProfileRef = string.Empty,
-                    AppCode = ((ApplicationKey)dialog.DataModel).AppCode,
+                    AppCode = dialog.DataModel.AppCodeItem,
                     AccessLevelString = dialog.DataModel.AccessLevelItem
                 };
 
