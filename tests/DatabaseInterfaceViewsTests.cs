@@ -3,6 +3,7 @@ using DatabaseInterface;
 using DatabaseInterface.Default;
 using DatabaseInterface.Model;
 using DatabaseInterface.SQLDatabase;
+using DatabaseInterface.UIControls;
 using DatabaseInterface.Views;
 using Xunit;
 
@@ -52,6 +53,29 @@ namespace Tests
             var stored = new LoginList(null, null).GetItems.Single();
             Assert.Equal(new object[] { id, "ann", "pw", "Accounts", AccesLevelEnum.Accounts },
                 new object[] { stored.ID, stored.Username, stored.Password, stored.AppCodeItem, stored.AccessLevel });
+        }
+
+        [Fact]
+        public void LogInLetsTheFirstInThenChecksThePassword()
+        {
+            var selected = UseNewSettings();
+            var other = AddConnection(false);
+            var model = new UserLoginCtrlModel { UserName = "anyone", Password = "x" };
+            Assert.Equal(selected.ID, model.DatabaseLogin.ID);
+
+            model.DatabaseLogin = model.LoginList.Single(x => x.ID == other.ID);
+            Assert.True(model.Login());
+            Assert.Equal(new[] { "anyone", "" }, new[] { model.SelectedUser.Username, model.SelectedUser.AppCode });
+            Assert.Equal(other.ID, DatabaseLinks.Content.DefaultSetting.ID);
+
+            new LoginList(null, null).Create(new UserLoginDetail { Username = "ann", Password = "pw", AppCode = "MOT" });
+            model.UserName = "ann";
+            model.Password = "wrong";
+            Assert.False(model.Login());
+            Assert.Null(model.SelectedUser);
+            model.Password = "pw";
+            Assert.True(model.Login());
+            Assert.Equal("MOT", model.SelectedUser.AppCode);
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace DatabaseInterface.Default
         public void Select(DefaultLogin login)
         {
             login.IsSelected = true;
-            foreach (var item in GetItems().Where(x => x.IsSelected != (x.ID == login.ID)))
+            foreach (var item in GetItems().Where(x => x.IsSelected != (x.ID == login.ID)).ToList())
             {
                 item.IsSelected = !item.IsSelected;
                 SetItem(item);
