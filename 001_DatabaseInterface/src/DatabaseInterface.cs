@@ -443,15 +443,17 @@ namespace DatabaseInterface
 
         static void OnTimedEvent(object source, ElapsedEventArgs e)
         {
-            Closed = false;
             // Minutes is the minutes part of the TimeSpan, not its total, so it reaches 5 after
             // five full minutes and resets to 0 at each whole hour (at 65 minutes it reads 5
             // again).
             if (IdleTime.Minutes > 4)
             {
+                // One restart: the timer stops, and ticks already under way find Closed set.
+                StopTimer();
                 // The timer fires on a thread-pool thread, so the restart and Shutdown must be
                 // sent to the application's dispatcher thread.
                 _app.Dispatcher.Invoke(delegate {
+                    if (Closed) return;
                     // A new instance is started from the entry assembly path before this one shuts
                     // down, which gives the restart after idle time.
                     System.Diagnostics.Process.Start(_location);
