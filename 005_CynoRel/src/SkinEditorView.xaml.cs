@@ -3,6 +3,16 @@ using System.Windows.Controls;
 
 namespace CynoRel
 {
+	public partial class SkinEditorView : Window
+	{
+		public SkinEditorView()
+		{
+			InitializeComponent();
+		}
+
+		public SkinEditorViewModel DataModel => DataContext as SkinEditorViewModel;
+	}
+
 	public class AttachedProperties
 	{
 		/// <summary>

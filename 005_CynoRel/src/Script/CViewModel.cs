@@ -79,11 +79,14 @@ namespace CynoRel.Script
             Create(selectControl, items.ToArray());
         }
 
-        public object GetControl(string typeName)
+        /// <summary>
+        /// With no name, the skin's class is selected (its first type if that is not compiled).
+        /// </summary>
+        public object GetControl(string typeName = null)
         {
             Error = string.Empty;
 
-            return SelectControl(typeName);
+            return SelectControl(typeName ?? ClassName);
         }
 
         public Dictionary<string, Type> Types
