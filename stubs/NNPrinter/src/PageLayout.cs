@@ -37,10 +37,5 @@ namespace NNPrinter
         public string Name { get; }
 
         public PageLayout Page { get; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }
