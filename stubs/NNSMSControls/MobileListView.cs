@@ -1,0 +1,9 @@
+// Stand-in for the maker's NNSMSControls library: the window that lists the mobile numbers sent to.
+using System.Windows;
+
+namespace NNSMSControls.Views
+{
+    public class MobileListView : Window
+    {
+    }
+}
