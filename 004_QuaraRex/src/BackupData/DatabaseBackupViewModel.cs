@@ -1,7 +1,6 @@
 namespace QuaraRex.BackupData
 {
     using QuaraRex.BackupData.Controls;
-    using MM = NNControls.MessageManager;
     using TallaRio;
     using System.Runtime.Serialization.Json;
     using System.Windows;

@@ -46,7 +46,17 @@ namespace QuaraRex.CustomDataGrid
             };
         }
 
-        public static DataGridNumericColumn NumericColumn(string header, string binding, int width, bool readOnly)
+        /// <summary>
+        /// A column left out of sorting keeps its SortMemberPath, which callers read as its name.
+        /// </summary>
+        public static DataGridTextColumn TextColumn(string header, string binding, int width = 100, bool show = true, bool isReadOnly = false, bool excludeFromSort = false)
+        {
+            var textColumn = TextColumn(header, binding, width, show, isReadOnly);
+            textColumn.CanUserSort = !excludeFromSort;
+            return textColumn;
+        }
+
+        public static DataGridNumericColumn NumericColumn(string header, string binding, int width, bool readOnly = false)
         {
             return new DataGridNumericColumn()
             {

@@ -1,6 +1,5 @@
 namespace QuaraRex.Model
 {
-    using MM = NNControls.MessageManager;
     using System.Data.SqlClient;
 
     /// <summary>

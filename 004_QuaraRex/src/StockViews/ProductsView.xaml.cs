@@ -339,4 +339,14 @@ namespace QuaraRex.StockViews
             set { SetValue(value); }
         }
     }
+
+    public partial class ProductsView : Window
+    {
+        public ProductsView()
+        {
+            InitializeComponent();
+        }
+
+        public ProductsViewModel DataModel => DataContext as ProductsViewModel;
+    }
 }

@@ -189,4 +189,14 @@ namespace QuaraRex.StockViews
             set { SetValue(value); }
         }
     }
+
+    public partial class SearchStockView : Window
+    {
+        public SearchStockView()
+        {
+            InitializeComponent();
+        }
+
+        public SearchStockViewModel DataModel => DataContext as SearchStockViewModel;
+    }
 }

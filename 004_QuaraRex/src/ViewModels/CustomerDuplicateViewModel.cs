@@ -140,6 +140,12 @@ namespace QuaraRex.ViewModels
             }
         }
 
+        /// <summary>
+        /// Shows the group of CustomerKey; its body belongs in the class's other part, and while
+        /// that part has none the compiler leaves the call out.
+        /// </summary>
+        partial void RefreshView();
+
         #region Bindings
 
         public ObservableCollection<string> CustomerKeys { get; set; }

@@ -5,15 +5,9 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using DatabaseInterface;
-using RenveNia.Helper;
 using QuaraRex.CustomDataGrid;
 using QuaraRex.Helper;
 using QuaraRex.Model;
-using QuaraRex.Printer;
-using QuaraRex.Utils;
-using QuaraRex.ViewModels.DetailPages;
-using NNPrinter.Printers;
-using NNSMSControls;
 using TallaRio;
 
 namespace QuaraRex.ViewModels

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DatabaseInterface;
-using RenveNia.Helper;
 using QuaraRex.CustomDataGrid;
 using QuaraRex.Helper;
 using QuaraRex.Model;
-using QuaraRex.Utils;
-using QuaraRex.ViewModels.DetailPages;
 using TallaRio;
 using System.Collections.Generic;
 

@@ -6,13 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows;
 using DatabaseInterface;
-using RenveNia.Helper;
 using QuaraRex.CustomDataGrid;
 using QuaraRex.Helper;
 using QuaraRex.Model;
-using QuaraRex.Utils;
-using QuaraRex.ViewModels.DetailPages;
-using QuaraRex.Views.DetailPages;
 using TallaRio;
 
 namespace QuaraRex.ViewModels
@@ -102,7 +98,7 @@ namespace QuaraRex.ViewModels
 
     private DataGridColumn[] CreateColumns()
     {
-      var columns = new[]
+      var columns = new DataGridColumn[]
         {
           NNDataGridColumn.NumericColumn("Vehicle ID", "VehicleID", 50),
           NNDataGridColumn.ComboBoxColumn("Owner Details", "OwnerDetails", 200, _customerDetails.Select(s => VehicleItem.GetName(s)).ToList()),
@@ -159,7 +155,7 @@ namespace QuaraRex.ViewModels
     /// </summary>
     public bool HasChanged
     {
-      get { return FirstOrDefault(x => x.HasChanged) != null; }
+      get { return this.FirstOrDefault(x => x.HasChanged) != null; }
     }
   }
 }

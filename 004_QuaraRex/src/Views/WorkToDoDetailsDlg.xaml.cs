@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using QuaraRex.Views.Vehicle;
 using QuaraRex.Model;
 using QuaraRex.ViewModels;
+using VehicleDetailViewModel = QuaraRex.ViewModels.VehicleDetailViewModel;
 
 
 namespace QuaraRex.Views

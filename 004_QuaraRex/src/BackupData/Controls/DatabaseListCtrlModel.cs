@@ -5,8 +5,6 @@ using System.Data;
 
 namespace QuaraRex.BackupData.Controls
 {
-    using MM = NNControls.MessageManager;
-    using NNControls;
     using TallaRio;
     using System.Collections.ObjectModel;
     using System.Data;

@@ -1,5 +1,4 @@
 using TallaRio;
-using MM = NNControls.MessageManager;
 using System.Windows;
 
 namespace QuaraRex.StaffProfiles.Controls

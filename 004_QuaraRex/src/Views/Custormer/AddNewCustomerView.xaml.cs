@@ -49,4 +49,14 @@ namespace QuaraRex.Views.Custormer
             set => SetValue("CustomerDataContext", value);
         }
     }
+
+    public partial class AddNewCustomerView : Window
+    {
+        public AddNewCustomerView()
+        {
+            InitializeComponent();
+        }
+
+        public AddNewCustomerViewModel DataModel => DataContext as AddNewCustomerViewModel;
+    }
 }

@@ -179,4 +179,14 @@ namespace QuaraRex.Views.Custormer
             set => SetValue("ShowRemoveBTN", value);
         }
     }
+
+    public partial class CustomerDetailView : Window
+    {
+        public CustomerDetailView()
+        {
+            InitializeComponent();
+        }
+
+        public CustomerDetailViewModel DataModel => DataContext as CustomerDetailViewModel;
+    }
 }

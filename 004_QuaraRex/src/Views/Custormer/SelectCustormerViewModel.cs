@@ -33,7 +33,7 @@ namespace QuaraRex.Views.Custormer
             {
                 // Setting SearchFirstname runs the search, so a new customer with a unique first
                 // name becomes the only match and is selected automatically.
-                SearchFirstname = addNewCustomer.CustomerDataContext.Firstname;
+                SearchFirstname = addNewCustomer.DataModel.CustomerDataContext.Firstname;
             }
         }
 

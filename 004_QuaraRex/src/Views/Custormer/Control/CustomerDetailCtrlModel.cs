@@ -2,7 +2,6 @@ namespace QuaraRex.Views.Custormer.Control
 {
     using TallaRio;
     using QuaraRex.Model;
-    using QuaraRex.Views.Printer;
     using System.Windows;
     using System.Linq;
     using NNPrinter;

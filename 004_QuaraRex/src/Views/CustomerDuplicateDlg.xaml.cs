@@ -1,0 +1,16 @@
+using System.Windows;
+using QuaraRex.Model;
+using QuaraRex.ViewModels;
+
+namespace QuaraRex.Views
+{
+    public partial class CustomerDuplicateDlg : Window
+    {
+        public CustomerDuplicateDlg(CustomerDetail customer)
+        {
+            InitializeComponent();
+        }
+
+        public CustomerDuplicateViewModel DataModel => DataContext as CustomerDuplicateViewModel;
+    }
+}
