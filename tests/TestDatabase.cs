@@ -27,6 +27,27 @@ namespace Tests
             return context;
         }
 
+        private static NewLoginDetail _garage;
+
+        /// <summary>
+        /// The program's data factory logged in to a new .sdf file, once per test run: the
+        /// factory keeps its models for the whole process, so tests log in through this alone.
+        /// </summary>
+        public static NewLoginDetail Garage()
+        {
+            lock (typeof(TestDatabase))
+            {
+                if (_garage == null)
+                {
+                    var login = SqlCompact();
+                    new SQLContext(login).CreateDatabase();
+                    QuaraRex.CustomerDatabaseFactory.Login(login);
+                    _garage = login;
+                }
+                return _garage;
+            }
+        }
+
         public static NewLoginDetail MySql()
         {
             return new NewLoginDetail(DatabaseTypeEnum.MySQL)
