@@ -19,11 +19,11 @@ namespace CynoRel
 		/// Defaults to -1 until HasBindableLineCount is set true on a TextBox.
 		/// </summary>
 		public static readonly DependencyProperty BindableLineCountProperty =
-		DependencyProperty.RegisterAttached("BindableLineCount", typeof(int), typeof(SkinEditorView),
+		DependencyProperty.RegisterAttached("BindableLineCount", typeof(int), typeof(AttachedProperties),
 		new UIPropertyMetadata(-1));
 
 		public static readonly DependencyProperty HasBindableLineCountProperty =
-		DependencyProperty.RegisterAttached("HasBindableLineCount", typeof(bool), typeof(SkinEditorView),
+		DependencyProperty.RegisterAttached("HasBindableLineCount", typeof(bool), typeof(AttachedProperties),
 		new UIPropertyMetadata(false, OnHasBindableLineCountChanged));
 
 		public static int GetBindableLineCount(DependencyObject obj)

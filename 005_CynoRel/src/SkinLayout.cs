@@ -98,7 +98,7 @@ namespace CynoRel
 				ImageItems = images == null ? new List<ImageItem>() : new List<ImageItem>(images);
 			}
 		}
-		public List<ImageItem> ImageItems { get; set; }
+		public List<ImageItem> ImageItems { get; set; } = new List<ImageItem>();
 		#endregion
 
 		#region CS Script
@@ -117,7 +117,7 @@ namespace CynoRel
 				CScriptItems = cScripts == null ? new List<CScriptItem>() : new List<CScriptItem>(cScripts);
 			}
 		}
-		public List<CScriptItem> CScriptItems { get; set; }
+		public List<CScriptItem> CScriptItems { get; set; } = new List<CScriptItem>();
 		#endregion
 		/// <summary>Method to convert our object to byte array.</summary>
 		public static byte[] ObjectToByteArray(object obj)

@@ -11,9 +11,18 @@ namespace CynoRel.Script
     /// </summary>
     public class WPFView : IScript
     {
+        /// <summary>
+        /// A markup error stays in Error, so a skin with bad markup can still be opened and mended.
+        /// </summary>
         public WPFView(string script)
         {
-            GetControl(script);
+            try
+            {
+                GetControl(script);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public object GetControl(string script, ICScript model)
