@@ -50,8 +50,9 @@ namespace Tests
             Assert.Empty(skin.CScriptItems);
         }
 
+        // The editor removes a skin by its row's ID; the other skins stay whole.
         [Fact]
-        public void SkinLayoutsRowIsSavedAndReadBack()
+        public void SkinLayoutsRowIsSavedReadBackAndRemoved()
         {
             var context = TestDatabase.NewSqlCompact();
             int id = new SkinLayouts(context).SetItem(Skin());
@@ -62,6 +63,12 @@ namespace Tests
                 new[] { stored.Name, stored.ClassName, stored.WPFScript, stored.CSharpScript });
             Assert.Equal(new byte[] { 1, 2, 3 }, stored.ImageItems.Single().ImageBytes);
             Assert.Equal("Helper", stored.CScriptItems.Single().Name);
+
+            var skins = new SkinLayouts(context);
+            skins.SetItem(new SkinLayout { Name = "InvoiceSkin" });
+            skins.DeleteItem(id);
+            Assert.Equal("InvoiceSkin", skins.Data.Single().Name);
+            Assert.Equal("InvoiceSkin", new SkinLayouts(context).Data.Single().Name);
         }
     }
 }

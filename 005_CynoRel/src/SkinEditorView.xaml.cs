@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using CynoRel.Editor;
 
 namespace CynoRel
 {
@@ -11,6 +12,16 @@ namespace CynoRel
 		}
 
 		public SkinEditorViewModel DataModel => DataContext as SkinEditorViewModel;
+
+		/// <summary>
+		/// A TreeView's SelectedItem cannot be bound, so the selected node is handed on here; the
+		/// empty selection of a rebuilt tree leaves the skin the editor chose.
+		/// </summary>
+		private void OnTreeSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+		{
+			if (e.NewValue is IScriptTreeNode node)
+				DataModel.PageLayoutItem = node;
+		}
 	}
 
 	public class AttachedProperties

@@ -384,8 +384,17 @@ namespace CynoRel
             return PageLayoutList?.Count > 1;
         }
 
+        /// <summary>
+        /// Deletes the selected skin's row, then rebuilds the list from the database, as a new skin
+        /// does, and selects the first skin.
+        /// </summary>
         public void RemoveSkinCommandExecute(object parameter)
         {
+            ScriptCollection.SkinLayouts.DeleteItem(PageLayoutItem.SkinLayout.ID);
+
+            PageLayoutList = new ObservableCollection<ScriptTreeRootNode>(ScriptCollection.Instance.Create(ScriptCollection.SkinLayouts));
+
+            PageLayoutItem = PageLayoutList.FirstOrDefault();
         }
         #endregion
 
