@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using CynoRel.Editor;
 
 namespace CynoRel
 {
@@ -11,6 +12,16 @@ namespace CynoRel
 		}
 
 		public SkinEditorViewModel DataModel => DataContext as SkinEditorViewModel;
+
+		/// <summary>
+		/// A TreeView's SelectedItem cannot be bound, so the selected node is handed on here; the
+		/// empty selection of a rebuilt tree leaves the skin the editor chose.
+		/// </summary>
+		private void OnTreeSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+		{
+			if (e.NewValue is IScriptTreeNode node)
+				DataModel.PageLayoutItem = node;
+		}
 	}
 
 	public class AttachedProperties
@@ -19,11 +30,11 @@ namespace CynoRel
 		/// Defaults to -1 until HasBindableLineCount is set true on a TextBox.
 		/// </summary>
 		public static readonly DependencyProperty BindableLineCountProperty =
-		DependencyProperty.RegisterAttached("BindableLineCount", typeof(int), typeof(SkinEditorView),
+		DependencyProperty.RegisterAttached("BindableLineCount", typeof(int), typeof(AttachedProperties),
 		new UIPropertyMetadata(-1));
 
 		public static readonly DependencyProperty HasBindableLineCountProperty =
-		DependencyProperty.RegisterAttached("HasBindableLineCount", typeof(bool), typeof(SkinEditorView),
+		DependencyProperty.RegisterAttached("HasBindableLineCount", typeof(bool), typeof(AttachedProperties),
 		new UIPropertyMetadata(false, OnHasBindableLineCountChanged));
 
 		public static int GetBindableLineCount(DependencyObject obj)
