@@ -3,6 +3,9 @@ using System.IO;
 using DatabaseInterface;
 using DatabaseInterface.SQLDatabase;
 
+// The tests share the program's static data factory and selection event: they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>
