@@ -6,6 +6,7 @@ using TallaRio;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -183,8 +184,39 @@ namespace QuaraRex.ViewModels
 
         #region WorkInProgress
 
+        /// <summary>
+        /// Lists one row per work number, newest first; jobs whose invoice is paid are left out
+        /// unless IsShowAll is set.
+        /// </summary>
         private async void UpdateColumnsWorkInProgress()
         {
+            if (WorkInProgressColumnCollection == null)
+            {
+                WorkInProgressColumnCollection = new ObservableCollection<DataGridColumn>()
+                {
+                    NNDataGridColumn.TextColumn("Work number", "WorkNumber", 80),
+                    NNDataGridColumn.TextColumn("Date", "WorkDate", 130),
+                    NNDataGridColumn.TextColumn("Customer", "CustomerName", 130),
+                    NNDataGridColumn.TextColumn("Reg number", "CarRegNumber", 80),
+                    NNDataGridColumn.TextColumn("Description", "Description", 200)
+                };
+                NotifyPropertyChanged("WorkInProgressColumnCollection");
+            }
+
+            var showAll = IsShowAll;
+            var work = await Task.Run(() =>
+            {
+                var invoices = DatabaseInterface.DatabaseFactory.Model<CustomerInvoice>().Data.ToArray();
+                return DatabaseInterface.DatabaseFactory.Model<WorkDetails>().Data.ToArray()
+                    .GroupBy(x => x.WorkNumber).Select(x => x.First())
+                    .Where(x => showAll || invoices.FirstOrDefault(i => i.WorkNumber == x.WorkNumber)?.InvoicePaid != true)
+                    .OrderByDescending(x => x.WorkNumber).ToArray();
+            });
+
+            WorkInProgress = new ObservableCollection<WorkDetail>(work);
+            NotifyPropertyChanged("WorkInProgress");
+            EnableShowAll = true;
+            NotifyPropertyChanged("EnableShowAll");
         }
 
         #endregion WorkInProgress
