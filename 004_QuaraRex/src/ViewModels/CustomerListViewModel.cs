@@ -43,6 +43,7 @@ namespace QuaraRex.ViewModels
       // Reloads the shared data before rebuilding, so the list reflects the data as read after the
       // refresh.
       DatabaseFactory.Refresh(Application.Current.MainWindow);
+      _customerDetails = DatabaseFactory.Model<CustomerDetails>().Data;
 
       UpdateView();
     }
