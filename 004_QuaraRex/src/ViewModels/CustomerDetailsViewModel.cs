@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -253,12 +254,26 @@ namespace QuaraRex.ViewModels
             }
         }
 
+        /// <summary>
+        /// A new customer gets a reference before it is stored; the stored ID is kept, so later
+        /// saves update the same record.
+        /// </summary>
         public void SaveCustomerDetails()
         {
+            var customerDB = DatabaseFactory.Model<CustomerDetails>();
+            if (string.IsNullOrEmpty(this._custonerItem.CustomerRef))
+            {
+                this._custonerItem.CustomerRef = customerDB.NewCustomerRef();
+            }
+
+            this.ID = customerDB.SetItem(this._custonerItem);
+            this.CustomerRef = this._custonerItem.CustomerRef;
+            this._hasChanged = false;
         }
 
         public void Delete()
         {
+            DatabaseFactory.Model<CustomerDetails>().DeleteItem(this.ID);
         }
 
         private void UpdateColumns()
@@ -285,6 +300,10 @@ namespace QuaraRex.ViewModels
 
         private void UpdateVehicleList()
         {
+            // A customer not yet stored (ID below 1) has no vehicles.
+            this.VehicleList = new ObservableCollection<object>(DatabaseFactory.Model<VehicleDetails>().Data.Where(x => this.ID > 0 && x.CustomerID == this.ID));
+            this.NotifyPropertyChanged("VehicleList");
+            this.HasLoadedRecords = true;
         }
 
         private int ID

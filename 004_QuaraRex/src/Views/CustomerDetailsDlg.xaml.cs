@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using QuaraRex.Model;
 using QuaraRex.ViewModels;
 
@@ -16,5 +17,35 @@ namespace QuaraRex.Views
         }
 
         public CustomerDetailsViewModel DataModel => DataContext as CustomerDetailsViewModel;
+
+        void OnApplyClick(object sender, RoutedEventArgs e)
+        {
+            DataModel.SaveCustomerDetails();
+        }
+
+        /// <summary>
+        /// OK stores the details and closes with true; Cancel closes with false.
+        /// </summary>
+        void OnOkClick(object sender, RoutedEventArgs e)
+        {
+            DataModel.SaveCustomerDetails();
+            DialogResult = true;
+        }
+
+        void OnRemoveClick(object sender, RoutedEventArgs e)
+        {
+            DataModel.Delete();
+            DialogResult = true;
+        }
+
+        void OnAddVehicleClick(object sender, RoutedEventArgs e)
+        {
+            DataModel.OpenVehicleDialog(null);
+        }
+
+        void OnVehicleDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            DataModel.OpenVehicleDialog((sender as DataGrid).SelectedItem);
+        }
     }
 }
