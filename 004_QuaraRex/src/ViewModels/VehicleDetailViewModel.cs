@@ -38,8 +38,22 @@ namespace QuaraRex.ViewModels
         AddList(carModel, workItems.Where(x => x.CustomerID == customerID && x.VehicleID == vehicleID));
       }
 
+      /// <summary>
+      /// One entry per work number: its first line starts it and the other lines add their totals.
+      /// </summary>
       private void AddList(string carModel, IEnumerable<WorkDetail> workSumaryList)
       {
+        foreach (var item in workSumaryList)
+        {
+          if (_workList.ContainsKey(item.WorkNumber))
+          {
+            _workList[item.WorkNumber].AddValue(item.Total);
+            continue;
+          }
+
+          var invoice = DatabaseFactory.Model<CustomerInvoice>().Data.FirstOrDefault(x => x.WorkNumber == item.WorkNumber);
+          _workList.Add(item.WorkNumber, new WorkSummaryItem(item, carModel, invoice?.InvoicePaid));
+        }
       }
 
       public WorkSummaryItem[] WorkList
@@ -82,7 +96,7 @@ namespace QuaraRex.ViewModels
 
     private WorkSummary _workSummary;
 
-    private List<VehicleDetail> _vehicleRegDetails;
+    private List<VehicleDetail> _vehicleRegDetails = new List<VehicleDetail>();
 
     private CustomerDetail _selectedOwner = new CustomerDetail();
 
@@ -119,8 +133,37 @@ namespace QuaraRex.ViewModels
       return HasValidDetails;
     }
 
+    /// <summary>
+    /// Stores the vehicle for the selected owner; a new vehicle gets its reference, a stored one
+    /// keeps it. The lists and the work summary are then read again.
+    /// </summary>
     public void SaveDetails()
     {
+      var vehicleDB = DatabaseFactory.Model<VehicleDetails>();
+      var stored = vehicleDB.Data.FirstOrDefault(x => x.ID == VehicleID);
+      var vehicle = new VehicleDetail
+      {
+        ID = VehicleID,
+        CustomerID = SelectedOwner.ID,
+        CustomerRef = SelectedOwner.CustomerRef,
+        VehicleRef = stored?.VehicleRef ?? vehicleDB.NewVehicleRef(),
+        CarMake = CarMake,
+        CarModel = CarModel,
+        RegNumber = RegNumber,
+        VINnumber = VINnumber,
+        EngineNumber = EngineNumber,
+        Mileage = Mileage,
+        MOTdate = _vehicle.MOTdate,
+        MOTValue = stored?.MOTValue ?? 0,
+        Servicedate = _vehicle.Servicedate,
+        Fuel = stored?.Fuel ?? 0,
+        Scheduledate = _vehicle.Scheduledate,
+        Comment = Comment
+      };
+
+      VehicleID = vehicleDB.SetItem(vehicle);
+      CustomerID = vehicle.CustomerID;
+      UpdateView();
     }
 
     /// <summary>
@@ -158,8 +201,19 @@ namespace QuaraRex.ViewModels
       UpdateWorkList();
     }
 
+    /// <summary>
+    /// Starts a new vehicle for the customer; its registration can be typed or picked.
+    /// </summary>
     public void UpdateCustomer(int customerID)
-    {}
+    {
+      IsRegNumberEnabled = true;
+
+      NotifyPropertyChanged("IsRegNumberEnabled");
+
+      CustomerID = customerID;
+
+      UpdateView();
+    }
 
     public void UpdateView(int customerID, int vehicleID)
     {
@@ -175,8 +229,26 @@ namespace QuaraRex.ViewModels
       UpdateView();
     }
 
+    /// <summary>
+    /// Reads the owner and registration lists, selects the owner CustomerID and loads the vehicle
+    /// VehicleID when it is stored.
+    /// </summary>
     public override void UpdateView()
     {
+      OwnerItems = new ObservableCollection<CustomerDetail>(DatabaseFactory.Model<CustomerDetails>().Data.OrderBy(x => x.ContactName));
+      RegNumberItems = new ObservableCollection<VehicleDetail>(DatabaseFactory.Model<VehicleDetails>().Data.OrderBy(x => x.RegNumber));
+
+      NotifyPropertyChanged("OwnerItems");
+      NotifyPropertyChanged("RegNumberItems");
+
+      SelectedOwner = OwnerItems.FirstOrDefault(x => x.ID == CustomerID);
+
+      var vehicle = RegNumberItems.FirstOrDefault(x => x.ID == VehicleID);
+      if (vehicle != null)
+      {
+        SelectedItem = vehicle;
+        SelectItem(vehicle);
+      }
     }
 
     /// <summary>
@@ -210,7 +282,7 @@ namespace QuaraRex.ViewModels
 
       NotifyPropertyChanged("HasLoadedRecords");
 
-      // Throws if SelectItem has not run yet, because _vehicleRegDetails is still null.
+      // Until SelectItem has run there are no vehicles, so the summary is empty.
       _workSummary = new WorkSummary(CarMake + " : " + CarModel, DatabaseFactory.Model<WorkDetails>().Data, _vehicleRegDetails);
 
       // Set to null and notified first so the grid drops its old rows before the new collection is
