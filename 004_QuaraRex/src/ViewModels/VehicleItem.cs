@@ -24,6 +24,8 @@ namespace QuaraRex.ViewModels
             // Owner is null when no customer matches the vehicle's CustomerID; GetName then shows
             // "UnKnown".
             _customer = customers.FirstOrDefault(c => c.ID == vehicle.CustomerID);
+            _workList = new VehicleDetailViewModel.WorkSummary(workDetails, vehicle.CarModel, vehicle.CustomerID, vehicle.ID);
+            ContainsWork = _workList.WorkList.Length > 0;
             HasChanged = false;
         }
         public int VehicleID
@@ -107,9 +109,19 @@ namespace QuaraRex.ViewModels
             // empty string.
             return reg?.ToUpper().Trim().ToUpper().Replace(" ", "") ?? string.Empty;
         }
+        /// <summary>
+        /// Stores the registration and the chosen owner; an owner that was not found leaves the
+        /// vehicle's owner as it was.
+        /// </summary>
         public void UpadateVehicle()
         {
-
+            if (_customer != null)
+            {
+                _vehicle.CustomerID = _customer.ID;
+                _vehicle.CustomerRef = _customer.CustomerRef;
+            }
+            DatabaseInterface.DatabaseFactory.Model<VehicleDetails>().SetItem(_vehicle);
+            HasChanged = false;
         }
         public void ShowCustomerDetails()
         {

@@ -63,8 +63,16 @@ namespace QuaraRex.ViewModels
       }
     }
 
+    /// <summary>
+    /// Deletes the selected vehicle unless work is recorded for it.
+    /// </summary>
     public void DeleteVehicle()
     {
+      if (VehicleSelectedItem == null || VehicleSelectedItem.ContainsWork)
+        return;
+
+      DatabaseFactory.Model<VehicleDetails>().DeleteItem(VehicleSelectedItem.VehicleID);
+      UpdateView();
     }
 
     /// <summary>
@@ -100,10 +108,10 @@ namespace QuaraRex.ViewModels
     {
       var columns = new DataGridColumn[]
         {
-          NNDataGridColumn.NumericColumn("Vehicle ID", "VehicleID", 50),
+          NNDataGridColumn.NumericColumn("Vehicle ID", "VehicleID", 50, true),
           NNDataGridColumn.ComboBoxColumn("Owner Details", "OwnerDetails", 200, _customerDetails.Select(s => VehicleItem.GetName(s)).ToList()),
-          NNDataGridColumn.TextColumn("Car Make", "CarMake"),
-          NNDataGridColumn.TextColumn("Car Model", "CarModel"),
+          NNDataGridColumn.TextColumn("Car Make", "CarMake", isReadOnly: true),
+          NNDataGridColumn.TextColumn("Car Model", "CarModel", isReadOnly: true),
           NNDataGridColumn.TextColumn("Reg Number", "RegNumber", 100, true, false)
          };
 
