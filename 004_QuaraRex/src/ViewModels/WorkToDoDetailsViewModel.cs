@@ -1,4 +1,6 @@
 using System;
+using DatabaseInterface;
+using QuaraRex.CustomDataGrid;
 using QuaraRex.Helper;
 using System.Linq;
 using System.Collections.ObjectModel;
@@ -146,8 +148,31 @@ namespace QuaraRex.ViewModels
                 UpdateWorkDetails();
             }
         }
+        /// <summary>
+        /// Stores every line with the job's header (number, vehicle, customer, date, names) once
+        /// the details are valid.
+        /// </summary>
         public bool SaveWorkDetails()
         {
+            if (!IsDetailsValid())
+                return false;
+
+            var workDB = DatabaseFactory.Model<WorkDetails>();
+            foreach (var work in WorkList)
+            {
+                work.WorkNumber = WorkNumber;
+                work.VehicleID = SelectedVehicle.ID;
+                work.VehicleRef = SelectedVehicle.VehicleRef;
+                work.CarRegNumber = SelectedVehicle.RegNumber;
+                work.CustomerID = _customer.ID;
+                work.CustomerRef = _customer.CustomerRef;
+                work.CustomerName = _customer.ContactName;
+                work.WorkDateTime = WorkDate;
+                work.MOTCompletedBy = MotCompletedBy;
+                work.Mechanic = Mechanic;
+                work.ID = workDB.SetItem(work);
+            }
+            _valuesChanged = false;
             return true;
         }
         /// <summary>
@@ -160,11 +185,53 @@ namespace QuaraRex.ViewModels
             WorkNumber = workNumber;
             UpdateWorkDetails();
         }
+        /// <summary>
+        /// Loads the lines of WorkNumber (a new job gets the next number), the customer, the
+        /// customer's vehicles and the job's invoice.
+        /// </summary>
         private void UpdateWorkDetails()
         {
+            HasLoadedRecords = false;
+            var workDB = DatabaseFactory.Model<WorkDetails>();
+            if (string.IsNullOrEmpty(WorkNumber))
+                WorkNumber = workDB.NewWorkNumberRef();
+
+            WorkList = new ObservableCollection<WorkDetail>(workDB.Data.Where(x => x.WorkNumber == WorkNumber));
+            _customer = DatabaseFactory.Model<CustomerDetails>().Data.FirstOrDefault(x => x.ID == _customerId);
+            CustomerName = _customer?.ContactName;
+            VehicleList = new ObservableCollection<VehicleDetail>(DatabaseFactory.Model<VehicleDetails>().Data.Where(x => x.CustomerID == _customerId));
+            NotifyPropertyChanged("VehicleList");
+            SelectedVehicle = VehicleList.FirstOrDefault(x => x.ID == _vehicleId);
+            // A job with no stored lines yet can still be given another of the customer's vehicles.
+            IsRegNumberEnabled = WorkList.Count == 0;
+
+            var first = WorkList.FirstOrDefault();
+            WorkDate = first?.WorkDateTime ?? DateTime.Now;
+            Mechanic = first?.Mechanic;
+            MotCompletedBy = first?.MOTCompletedBy;
+
+            _invoice = DatabaseFactory.Model<CustomerInvoice>().Data.FirstOrDefault(x => x.WorkNumber == WorkNumber);
+            InvoiceStatus = _invoice == null ? string.Empty : _invoice.InvoiceNumber + (InvoicePaid ? " Paid" : " Due");
+            NotifyPropertyChanged("WorkList");
+            NotifyPropertyChanged("InvoicePaid");
+            NotifyPropertyChanged("InvoiceNotPaid");
+            HasLoadedRecords = true;
+            _valuesChanged = false;
         }
+        /// <summary>
+        /// The headers name the "Grid." changes that mark the details changed.
+        /// </summary>
         private void UpdateColumns()
         {
+            ColumnCollection = new ObservableCollection<DataGridColumn>
+            {
+                NNDataGridColumn.TextColumn("Part Number", "PartNumber", 100),
+                NNDataGridColumn.TextColumn("Description", "Description", 250),
+                NNDataGridColumn.NumericColumn("QTY", "Qty", 50),
+                NNDataGridColumn.NumericColumn("Unit Price", "UnitPrice", 70),
+                NNDataGridColumn.NumericColumn("VAT", "VAT", 50),
+                NNDataGridColumn.NumericColumn("Total", "Total", 70, true)
+            };
         }
         /// <summary>
         /// Collects every failure into one message, one per line, so the user sees them all at

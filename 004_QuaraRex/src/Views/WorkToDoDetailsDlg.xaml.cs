@@ -78,10 +78,12 @@ namespace QuaraRex.Views
         }
 
 
+        /// <summary>
+        /// An edit of a priced column ("Grid." and its header) marks the details changed.
+        /// </summary>
         void OnDataGridCellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-
-
+            ViewModel.SetPropertyChanged("Grid." + e.Column.Header);
         }
         /// <summary>
         /// Restarting the timer on every row edit delays the recalculation rather than running it
