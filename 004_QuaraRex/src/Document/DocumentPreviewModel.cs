@@ -43,10 +43,15 @@ namespace QuaraRex.Document
         }
         #endregion
 
+        /// <summary>
+        /// A window that has not loaded a document shows the empty "Customer Invoice" page; one
+        /// loaded for work keeps it.
+        /// </summary>
         protected override void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
             base.OnWindowLoaded(sender, e);
-            UpdateDocument("Customer Invoice");
+            if (_documentStatus == null)
+                UpdateDocument("Customer Invoice");
         }
 
         /// <summary>
@@ -222,11 +227,15 @@ namespace QuaraRex.Document
         }
 
         /// <summary>
-        /// Does nothing until a document has been loaded.
+        /// Does nothing until a document has been loaded. Once the invoice is saved the window
+        /// closes with true, however it is closed, so its caller reloads the job.
         /// </summary>
         public void SaveInvoice()
         {
-            _documentStatus?.SaveInvoice();
+            if (_documentStatus == null)
+                return;
+            _documentStatus.SaveInvoice();
+            DialogResult = true;
         }
       
     }
