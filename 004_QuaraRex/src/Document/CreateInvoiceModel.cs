@@ -256,7 +256,7 @@ namespace QuaraRex.Document
         public void SaveInvoice()
         {
             if (_invoice.ID < 1 || string.IsNullOrEmpty(_invoice.InvoiceNumber)) {
-                _invoice.InvoiceNumber = _invoiceDB.NewInvoiceNumber();
+                InvoiceNumber = _invoiceDB.NewInvoiceNumber();
             }
             _invoice.InvoiceDateTime = DateTime.Now;
             _invoice.ID = _invoiceDB.SetItem(_invoice);
@@ -421,6 +421,11 @@ namespace QuaraRex.Document
                         txt.SetBinding(TextBox.TextProperty, binAdvice);
                     }
 
+                    if (item.ColReference == "Invoice number") {
+                        // Bound, so the number SaveInvoice gives a new invoice is shown and printed.
+                        txt.SetBinding(TextBox.TextProperty, new Binding(nameof(InvoiceNumber)) { Source = this, Mode = BindingMode.TwoWay });
+                    }
+
                     if (item.ColReference == "Payment method") {
                         // This field is read-only because the radio buttons set it, through
                         // PaymentMethodString.
@@ -434,7 +439,7 @@ namespace QuaraRex.Document
                         txt.SetBinding(TextBox.TextProperty, binAdvice);
                     }
 
-                    // This runs after the binding is attached. For the two bound fields, the value
+                    // This runs after the binding is attached. For the three bound fields, the value
                     // it assigns is the property's current value; for all other fields, it fills
                     // in static text taken from the properties at build time.
                     txt.Text = AddTextData(item, txt);
