@@ -73,6 +73,8 @@ namespace QuaraRex.Document.LayoutControls
 
             foreach (var item in _workList)
             {
+                // The quantity WorkDetail.Total uses: DQty, or Qty when DQty is 0.
+                double qty = item.DQty == 0 ? item.Qty : item.DQty;
                 // Every line item gets a fixed 23-high row; the cells below use the same height
                 // and a margin of 3.
                 var row = new RowDefinition() { Height = new GridLength(23) };
@@ -94,13 +96,13 @@ namespace QuaraRex.Document.LayoutControls
                 Grid.SetRow(grid.Children[grid.Children.Count - 1], grid.RowDefinitions.Count - 1);
                 Grid.SetColumn(grid.Children[grid.Children.Count - 1], 2);
 
-                grid.Children.Add(new TextBlock() { Background = Brushes.White, Width = _qty.Width.Value - 10, HorizontalAlignment = HorizontalAlignment.Right, Padding = new Thickness(0), Margin = new Thickness(3), Text = item.Qty.ToString(), Height = 23 });
+                grid.Children.Add(new TextBlock() { Background = Brushes.White, Width = _qty.Width.Value - 10, HorizontalAlignment = HorizontalAlignment.Right, Padding = new Thickness(0), Margin = new Thickness(3), Text = qty.ToString(), Height = 23 });
                 Grid.SetRow(grid.Children[grid.Children.Count - 1], grid.RowDefinitions.Count - 1);
                 Grid.SetColumn(grid.Children[grid.Children.Count - 1], 3);
 
                 // The price column shows unit price times quantity, not the unit price, e.g. 12.5
                 // × 4 shows 50.
-                grid.Children.Add(new TextBlock() { Background = Brushes.White, Width = _price.Width.Value - 10, HorizontalAlignment = HorizontalAlignment.Left, TextAlignment = TextAlignment.Right, Padding = new Thickness(0), Margin = new Thickness(3), Text = (item.UnitPrice * item.Qty).ToString(), Height = 23 });
+                grid.Children.Add(new TextBlock() { Background = Brushes.White, Width = _price.Width.Value - 10, HorizontalAlignment = HorizontalAlignment.Left, TextAlignment = TextAlignment.Right, Padding = new Thickness(0), Margin = new Thickness(3), Text = (item.UnitPrice * qty).ToString(), Height = 23 });
                 Grid.SetRow(grid.Children[grid.Children.Count - 1], grid.RowDefinitions.Count - 1);
                 Grid.SetColumn(grid.Children[grid.Children.Count - 1], 4);
 
@@ -115,10 +117,10 @@ namespace QuaraRex.Document.LayoutControls
 
                 // Gross sums unit price times quantity; net sums item.Total as given, with no
                 // check that it matches gross plus VAT.
-                TotalGrossPrice += item.UnitPrice * item.Qty;
+                TotalGrossPrice += item.UnitPrice * qty;
 
                 //if VAT not exitst, dont add to VAT
-                TotalVat += item.VAT == 0 ? 0 : (item.UnitPrice * item.Qty) * (item.VAT / 100);
+                TotalVat += item.VAT == 0 ? 0 : (item.UnitPrice * qty) * (item.VAT / 100);
                 TotalNetPrice += item.Total;
             }
 
