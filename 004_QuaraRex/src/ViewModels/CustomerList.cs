@@ -65,7 +65,8 @@ namespace QuaraRex.ViewModels
             this.Panel = new System.Windows.Controls.StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
             this.Panel.Children.Add(new System.Windows.Controls.TextBlock { Text = this.Customer.CustomerRef + " : " });
 
-            this.VehicleDetails = DatabaseFactory.Model<VehicleDetails>().Data.Where(x => x.CustomerID == customer.ID);
+            // Taken once, so moving the vehicles in a merge does not change the list being walked.
+            this.VehicleDetails = DatabaseFactory.Model<VehicleDetails>().Data.Where(x => x.CustomerID == customer.ID).ToArray();
             foreach(var v in this.VehicleDetails)
             {
                 // Each registration is followed by ", ", so "AB1, CD2, " for two vehicles.
@@ -172,16 +173,25 @@ namespace QuaraRex.ViewModels
 
         #endregion Bindings
 
+        /// <summary>
+        /// Moves each vehicle, with its work, to this customer.
+        /// </summary>
         public void AddVehicle(IEnumerable<CustomerVehicleItem> items)
         {
+            foreach (var item in items.ToArray())
+            {
+                item.ResetWorkDetails(this.Customer, item.Vehicle);
+            }
         }
 
         public void DeleteCustomer()
         {
+            DatabaseFactory.Model<CustomerDetails>().DeleteItem(this.ID);
         }
 
         public void DeleteVehicle(int id)
         {
+            DatabaseFactory.Model<VehicleDetails>().DeleteItem(id);
         }
     }
 
@@ -230,8 +240,30 @@ namespace QuaraRex.ViewModels
             }
         }
 
+        /// <summary>
+        /// Gives the vehicle, its work and its invoices to refCustomer and stores them.
+        /// </summary>
         public void ResetWorkDetails(CustomerDetail refCustomer, VehicleDetail vehicle)
         {
+            vehicle.CustomerID = refCustomer.ID;
+            vehicle.CustomerRef = refCustomer.CustomerRef;
+            DatabaseFactory.Model<VehicleDetails>().SetItem(vehicle);
+
+            foreach (var work in this.WorkDetails.ToArray())
+            {
+                work.CustomerID = refCustomer.ID;
+                work.CustomerRef = refCustomer.CustomerRef;
+                work.CustomerName = refCustomer.ContactName;
+                DatabaseFactory.Model<WorkDetails>().SetItem(work);
+            }
+
+            foreach (var invoice in DatabaseFactory.Model<CustomerInvoice>().Data.Where(x => x.VehicleID == vehicle.ID).ToArray())
+            {
+                invoice.CustomerID = refCustomer.ID;
+                DatabaseFactory.Model<CustomerInvoice>().SetItem(invoice);
+            }
+
+            this._customerItem = refCustomer;
         }
     }
 }

@@ -9,6 +9,7 @@ namespace QuaraRex.Views
         public CustomerDuplicateDlg(CustomerDetail customer)
         {
             InitializeComponent();
+            DataModel.UpdateCustomer(customer);
         }
 
         public CustomerDuplicateViewModel DataModel => DataContext as CustomerDuplicateViewModel;
