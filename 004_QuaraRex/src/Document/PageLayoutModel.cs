@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -170,7 +172,7 @@ namespace QuaraRex.Document
         /// </summary>
         private void CreatePageLayoutListTable()
         {
-            // The element table starts empty, so no page has any elements until they are saved.
+            // The element table starts with the layouts the program ships (the customer invoice).
             if (_db.DB.TableExits(TableNameLayout))
                 return; //table exits
 
@@ -191,6 +193,30 @@ namespace QuaraRex.Document
                               $")";
 
             _db.DB.ExecuteSQL(state);
+            AddLayoutItems(typeof(PageLayoutModel).Assembly.GetManifestResourceStream(TableNameLayout + ".tsv"));
+        }
+
+        /// <summary>
+        /// Writes a PageLayoutList row for every line of tab-separated text whose first line names
+        /// the columns.
+        /// </summary>
+        private void AddLayoutItems(Stream stream)
+        {
+            var table = new DataTable(TableNameLayout);
+            using (var reader = new StreamReader(stream))
+            {
+                foreach (var column in reader.ReadLine().Split('\t'))
+                    table.Columns.Add(column);
+
+                string line;
+                while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                    table.Rows.Add(line.Split('\t'));
+            }
+
+            var columns = table.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToArray();
+            var state = $"INSERT INTO {TableNameLayout} ({string.Join(", ", columns)}) Values(@{string.Join(", @", columns)})";
+            foreach (DataRow row in table.Rows)
+                _db.DB.ExecuteSQL(state, row);
         }
 
         #endregion
