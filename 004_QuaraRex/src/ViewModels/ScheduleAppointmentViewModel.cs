@@ -6,7 +6,6 @@ using TallaRio;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -203,17 +202,11 @@ namespace QuaraRex.ViewModels
                 NotifyPropertyChanged("WorkInProgressColumnCollection");
             }
 
-            var showAll = IsShowAll;
-            var work = await Task.Run(() =>
-            {
-                var invoices = DatabaseInterface.DatabaseFactory.Model<CustomerInvoice>().Data.ToArray();
-                return DatabaseInterface.DatabaseFactory.Model<WorkDetails>().Data.ToArray()
-                    .GroupBy(x => x.WorkNumber).Select(x => x.First())
-                    .Where(x => showAll || invoices.FirstOrDefault(i => i.WorkNumber == x.WorkNumber)?.InvoicePaid != true)
-                    .OrderByDescending(x => x.WorkNumber).ToArray();
-            });
-
-            WorkInProgress = new ObservableCollection<WorkDetail>(work);
+            var invoices = DatabaseInterface.DatabaseFactory.Model<CustomerInvoice>().Data;
+            WorkInProgress = new ObservableCollection<WorkDetail>(DatabaseInterface.DatabaseFactory.Model<WorkDetails>().Data
+                .GroupBy(x => x.WorkNumber).Select(x => x.First())
+                .Where(x => IsShowAll || invoices.FirstOrDefault(i => i.WorkNumber == x.WorkNumber)?.InvoicePaid != true)
+                .OrderByDescending(x => x.WorkNumber));
             NotifyPropertyChanged("WorkInProgress");
             EnableShowAll = true;
             NotifyPropertyChanged("EnableShowAll");
