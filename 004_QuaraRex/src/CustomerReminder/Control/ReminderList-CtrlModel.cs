@@ -116,7 +116,7 @@ namespace QuaraRex.CustomerReminder.Control
             foreach (var vehicle in DatabaseFactory.Model<VehicleDetails>().Data.Where(x => !string.IsNullOrEmpty(x.CustomerRef) && CompareDate(_filterBy == RemainderEnum.MOT ? x.MOTdate : x.Servicedate)).OrderBy(x => DueDateTime(x)))
             {
                 var customer = DatabaseFactory.Model<CustomerDetails>().Data.Where(x => x.CustomerRef == vehicle.CustomerRef).FirstOrDefault();
-                var status = _reminderSentDB.Data.Where(x => x.VehicleID == vehicle.ID && x.CustomerID == vehicle.CustomerID).FirstOrDefault();
+                var status = _reminderSentDB.Data.Where(x => x.VehicleID == vehicle.ID && x.CustomerID == vehicle.CustomerID && x.RemainderType == _filterBy).FirstOrDefault();
 
                 //Set last sent item from the enties
                 if (status != null && string.IsNullOrEmpty(SendMessage))
