@@ -155,15 +155,14 @@ namespace QuaraRex.Views.ScheduleAppointment
 		{
 			Appointment = appointment;
 			BookingDate = appointment.AppointmentDateTime;
-			// Expects a vehicle record for the booking's VehicleRef; with none, the make and model
-			// lines below throw.
+			// A booking with no stored vehicle shows an empty make and model line.
 			var vehicle = _vehicleDetails.Data.FirstOrDefault(x => x.VehicleRef == appointment.VehicleRef);
 			// Lines are split with carriage returns, which AcceptsReturn allows to show as
 			// separate lines.
 			Text = $"{appointment.Summary}\r" 
 				+ $"{appointment.FirstName + " " + appointment.Surname}\r"
 				+ $"{appointment.Mobile}\r"
-				 + $"{vehicle.CarMake} {vehicle.CarModel}\r"
+				 + $"{vehicle?.CarMake} {vehicle?.CarModel}\r"
 				+ appointment.RegNumber;
 
 			Background = Brushes.DarkBlue;

@@ -23,7 +23,7 @@ namespace QuaraRex.Views.ScheduleAppointment
         private WorkDetails _workDetails;
         private BookAppointments _appointmentDetails;
         /// <summary>
-        /// Holds only tiles created on this screen; they are shown again on every calendar redraw.
+        /// Holds only tiles created on this screen; a redraw shows their stored bookings instead.
         /// </summary>
         private List<BookingTextBlock> _bookingList = new List<BookingTextBlock>();
 
@@ -153,6 +153,7 @@ namespace QuaraRex.Views.ScheduleAppointment
 
 		public override void UpdateView()
 		{
+			UpdateView(SelectedDate);
 		}
 
 		/// <summary>
@@ -195,13 +196,6 @@ namespace QuaraRex.Views.ScheduleAppointment
         private void UpdateWorkCalender(DateTime date)
         {
             WeekCalendarContext.UpdateView(date);
-            // Tiles added on this screen are drawn before the stored appointments, so a new
-            // booking can appear twice.
-            foreach (var wb in _bookingList)
-            {
-                WeekCalendarContext.ShowBooking(wb.BookingDate, wb);
-            }
-
             ShowAppointments();
         }
 
