@@ -1,5 +1,6 @@
 namespace QuaraRex.Views.ScheduleAppointment
 {
+    using Document.DefaultPreviewSkin;
     using Model;
     using NNPrinter;
     using CynoRel;
@@ -67,6 +68,7 @@ namespace QuaraRex.Views.ScheduleAppointment
             WorkNumber = view.DataModel.WorkNumber;
             if (!string.IsNullOrEmpty(WorkNumber))
             {
+                SaveAppointment();
                 UpdateView(_bookAppointmentDB.GetItemByWorkNumber(WorkNumber));
             }
 
@@ -103,6 +105,7 @@ namespace QuaraRex.Views.ScheduleAppointment
 				_workDetailDB.SetItem(work);
 			}
 
+            SaveAppointment();
             _mVVMcontrol.ViewModel.UpdateView(_appointment);
         }
 
@@ -115,15 +118,29 @@ namespace QuaraRex.Views.ScheduleAppointment
 			}
 
             WorkNumber = _appointment.WorkNumber;
-			var skinLayout = ((SkinLayouts)DatabaseInterface.DatabaseFactory.Model<SkinLayouts>()).Data.FirstOrDefault(x => x.Name == "JobSheet");
-            // The skin is built only once; if no "JobSheet" layout exists, _mVVMcontrol stays null
-            // and the next call throws.
+			var skinLayout = ((SkinLayouts)DatabaseInterface.DatabaseFactory.Model<SkinLayouts>()).Data.FirstOrDefault(x => x.Name == "JobSheet")
+                ?? JobSheetSkin.Create();
+            // The skin is built only once; a database with no "JobSheet" layout gets the one this
+            // program ships.
             if (skinLayout != null && _mVVMcontrol == null)
             {
                 AddSkin(skinLayout);
             }
 
             _mVVMcontrol.ViewModel.UpdateView(_appointment);
+        }
+
+        /// <summary>
+        /// The booking row takes the sheet's work number, so reopening the booking finds its sheet.
+        /// </summary>
+        private void SaveAppointment()
+        {
+            if (string.IsNullOrEmpty(_appointment.AppointmentRef))
+            {
+                _appointment.AppointmentRef = _bookAppointmentDB.NewAppointmentRef();
+            }
+
+            _bookAppointmentDB.SetItem(_appointment);
         }
 
         private void AddSkin(SkinLayout skinLayout)
