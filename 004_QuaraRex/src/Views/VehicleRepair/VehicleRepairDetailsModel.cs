@@ -186,7 +186,9 @@ namespace QuaraRex.Views.VehicleRepair {
 			this._vehicleDetails = DatabaseFactory.Model<VehicleDetails>();
 			this._workDetails = DatabaseFactory.Model<WorkDetails>();
 			this._customerInvoiceDetails = DatabaseFactory.Model<CustomerInvoice>();
-			this._invoiceList = new VehicleInvoiceList();
+			this._invoiceList = new VehicleInvoiceList() {
+				UpdateView = this.UpdateView,
+			};
 
 			this.WorkDate = DateTime.Now;
 			this.MotCompletedBy = string.Empty;
@@ -289,6 +291,7 @@ namespace QuaraRex.Views.VehicleRepair {
 			this.DialogResult = true;
 			this._invoiceList.Remove(item.WorkItem);
 			this._invoiceList.Remove(item);
+			this._invoiceList.RefreshView(item);
 
 			if( this._invoiceList.Count < 1 ) {
 				this.WorkNumber = string.Empty;

@@ -56,7 +56,7 @@ namespace QuaraRex.Views.VehicleRepair.Control {
 				DatabaseFactory.Model<WorkDetails>().GetItemAsync();
 			}
 
-			this.IncrementPrice(workItem.UnitPrice, workItem.DQty, workItem.VAT);
+			this.IncrementPrice(workItem.UnitPrice, workItem.DQty == 0 ? workItem.Qty : workItem.DQty, workItem.VAT);
 
 			base.Add(new VehicleInvoiceItem(workItem) {
 				RefreshView = this.RefreshView,

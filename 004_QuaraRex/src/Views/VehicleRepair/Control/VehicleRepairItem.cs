@@ -89,7 +89,8 @@ namespace QuaraRex.Views.VehicleRepair.Control
             WorkNumber = WorkItem.WorkNumber;
             WorkDate = WorkItem.WorkDate;
             CarModel = _vehicle.CarModel;
-            SummaryTotal = WorkItem.SummaryTotal;
+            // The job's total is the sum of its lines' totals.
+            SummaryTotal = WorkItem.SummaryTotal = DatabaseFactory.Model<WorkDetails>().Data.Where(x => x.WorkNumber == WorkItem.WorkNumber).Sum(x => x.Total);
             // Paid status comes from the first customer invoice with the same work number; with no
             // invoice it shows unpaid.
             CustomerInvoiceItem invoice = DatabaseFactory.Model<CustomerInvoice>().Data.FirstOrDefault(x => x.WorkNumber == WorkItem.WorkNumber);
