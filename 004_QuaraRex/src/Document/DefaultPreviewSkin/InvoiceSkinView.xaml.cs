@@ -6,7 +6,7 @@ namespace QuaraRex.Document.DefaultPreviewSkin
     /// <summary>
     /// Interaction logic for InvoiceSkinView.xaml
     /// </summary>
-    public partial class InvoiceSkinView : Window
+    public partial class InvoiceSkinView : UserControl
     {
         public InvoiceSkinView()
         {

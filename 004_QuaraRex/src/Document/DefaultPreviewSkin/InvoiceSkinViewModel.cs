@@ -5,6 +5,7 @@ using QuaraRex.Model;
 using QuaraRex.Views.VehicleRepair.Control;
 using TallaRio;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -12,9 +13,10 @@ namespace QuaraRex.Document.DefaultPreviewSkin
 {
     /// <summary>
     /// Print-preview model for a repair invoice. It fills customer, vehicle, invoice and line-item
-    /// fields from a work record and takes the logo from the "InvoiceSkinView" skin layout.
+    /// fields from a work record and takes the logo from the "InvoiceSkinView" skin layout. It is the
+    /// default "InvoiceSkin": Save stores the invoice with its paid state and payment method.
     /// </summary>
-    public class InvoiceSkinViewModel : WindowViewModel
+    public class InvoiceSkinViewModel : WindowViewModel, ISkinViewModel
     {
         CustomerInvoiceItem _invoice;
         CustomerDetail _customerItem;
@@ -70,9 +72,15 @@ namespace QuaraRex.Document.DefaultPreviewSkin
                 return;
 
             _invoice = DatabaseFactory.Model<CustomerInvoice>().Data.FirstOrDefault(x
-                => x.WorkNumber == workItem.WorkNumber);
+                => x.WorkNumber == workItem.WorkNumber) ?? new CustomerInvoiceItem
+            {
+                InvoiceNumber = DatabaseFactory.Model<CustomerInvoice>().NewInvoiceNumber(),
+                WorkNumber = workItem.WorkNumber,
+                WorkDateTime = workItem.WorkDateTime
+            };
 
-            // The header fields use only the first invoice that matches the work number.
+            // The header fields use only the first invoice that matches the work number; a job with
+            // none gets a new one, stored by Save.
             InvoiceNumber = _invoice.InvoiceNumber;
             InvoiceDate = _invoice.InvoiceDateTime.ToLongDateString();
             // The paid flag is shown as the word "Paid" or "Due", not as a boolean.
@@ -126,6 +134,46 @@ namespace QuaraRex.Document.DefaultPreviewSkin
             UnitPrice = _invoiceList.TotalUnitPrice.ToString();
             VAT = _invoiceList.VATValue.ToString();
             Total = _invoiceList.Total.ToString();
+        }
+        #endregion
+
+        #region ISkinViewModel
+        /// <summary>
+        /// An invoice not stored yet, or a changed paid state or payment method.
+        /// </summary>
+        public bool HasChanged
+        {
+            get
+            {
+                return _invoice != null && (_invoice.ID < 1 || Paid != (_invoice.InvoicePaid ? "Paid" : "Due")
+                    || PaymentMethod != _invoice.PaymentMethod);
+            }
+        }
+
+        /// <summary>
+        /// Stores the invoice row with the job's customer and vehicle, as they are now.
+        /// </summary>
+        public void Save()
+        {
+            _invoice.InvoicePaid = Paid == "Paid";
+            _invoice.PaymentMethod = PaymentMethod;
+            _invoice.CustomerID = _customerItem.ID;
+            _invoice.ContactName = _customerItem.ContactName;
+            _invoice.Address = _customerItem.Address;
+            _invoice.Telephone = _customerItem.Telephone;
+            _invoice.Mobile = _customerItem.Mobile;
+            _invoice.VehicleID = _vehicleItem.ID;
+            _invoice.CarMake = _vehicleItem.CarMake;
+            _invoice.CarModel = _vehicleItem.CarModel;
+            _invoice.RegNumber = _vehicleItem.RegNumber;
+            _invoice.VINnumber = _vehicleItem.VINnumber;
+            _invoice.Mileage = _vehicleItem.Mileage;
+            _invoice.ID = DatabaseFactory.Model<CustomerInvoice>().SetItem(_invoice);
+        }
+
+        public IEnumerable<T> GetCollection<T>()
+        {
+            return _invoiceList.Select(x => x.WorkItem).OfType<T>();
         }
         #endregion
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using DatabaseInterface;
+using QuaraRex.Document.DefaultPreviewSkin;
 using QuaraRex.Model;
 using NNPrinter;
 using CynoRel;
@@ -10,8 +11,8 @@ using TallaRio;
 
 namespace QuaraRex.Views.VehicleRepair {
 	/// <summary>
-	/// Print preview for one job, built from the layout named "InvoiceSkin"; Apply saves edits made
-	/// in that layout.
+	/// Print preview for one job, built from the layout named "InvoiceSkin" (else the default
+	/// InvoiceSkinView); Apply saves edits made in that layout.
 	/// </summary>
 	public class VehicleRepairInvoiceViewModel : WindowViewModel {
 		private MVVMControl _mVVMcontrol;
@@ -58,9 +59,12 @@ namespace QuaraRex.Views.VehicleRepair {
 
 			this.DataModel = new PrintPreViewModel();
 			SkinLayout skinLayout = DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault(x => x.Name == "InvoiceSkin");
-			// Without the layout the preview model is still created but stays empty, and Apply
-			// stays disabled because no layout model is set.
+			// Without the layout the default invoice preview (InvoiceSkinView) is the skin.
 			if( skinLayout == null ) {
+				InvoiceSkinView invoiceSkinView = new InvoiceSkinView();
+				invoiceSkinView.DataModel.UpdateView(workItem);
+				this._skinViewModel = invoiceSkinView.DataModel;
+				this.DataModel.UpdateView(PageLayout.A4s, 90, new DocumentElement(invoiceSkinView));
 				return;
 			}
 
