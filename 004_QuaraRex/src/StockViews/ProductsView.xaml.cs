@@ -59,6 +59,8 @@ namespace QuaraRex.StockViews
         private void OnSelectionChanged(object sender, PropertyEventArgs e)
         {
             var item2 = e as SelectedEventArg<StockItem>;
+            // Other parts raise the same event with other types.
+            if (item2 == null) return;
             var item1 = item2.Item;
             // Only edits to the product currently selected are tracked. Events for other items are
             // ignored.
@@ -170,7 +172,9 @@ namespace QuaraRex.StockViews
             dlg.DataModel.SelectedGroupName = SelectedProduct?.GroupName;
             if (dlg.ShowDialog() == true)
             {
-                SelectedSupplier = dlg.DataModel.SelectedSupplier;
+                // A stock search reloads the rows, so the supplier and the product are taken from
+                // this view's own lists by ID.
+                SelectedSupplier = SupplierList.FirstOrDefault(x => x.ID == dlg.DataModel.SelectedSupplier.ID);
 
                 // An existing product matches on supplier (ID or name) plus group and part number.
                 // A match is selected instead of being added again.
@@ -195,7 +199,7 @@ namespace QuaraRex.StockViews
                     DialogResult = true;
                 }
 
-                SelectedProduct = _stockList.GetItem(id);
+                SelectedProduct = ProductList.FirstOrDefault(x => x.ID == id);
             }
         }
 
@@ -229,12 +233,11 @@ namespace QuaraRex.StockViews
         {
             var dlg = new SearchStockView();
             dlg.Owner = Win;
-            // Opening the search dialog reads SelectedProduct.ID, so a product must be selected.
-            dlg.DataModel.ID = SelectedProduct.ID;
+            dlg.DataModel.ID = SelectedProduct?.ID ?? -1;
             dlg.ShowDialog();
 
             // Whatever the dialog holds on close is taken, even if it was cancelled.
-            SelectedSupplier = dlg.DataModel.SelectedSupplier;
+            SelectedSupplier = SupplierList.FirstOrDefault(x => x.ID == dlg.DataModel.SelectedSupplier?.ID);
             SelectedProduct = dlg.DataModel.SelectedStockItem;
         }
 
@@ -244,6 +247,8 @@ namespace QuaraRex.StockViews
         /// </summary>
         public override void UpdateView<T>(T item)
         {
+            // With no supplier (none stored yet) there is no product list.
+            if (SelectedSupplier == null) return;
             // Products are matched to the supplier by name.
             var items = _stockList.Data.Where(x => x.SupplierName == SelectedSupplier.SupplierName);
             // When no product carries the supplier's name, items linked by supplier ID are

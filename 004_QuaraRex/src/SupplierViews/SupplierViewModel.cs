@@ -51,7 +51,10 @@ namespace QuaraRex.SupplierViews
 
         void OnSelectionChanged(object sender, PropertyEventArgs e)
         {
-            SupplierDetail supplier = (e as SelectedEventArg<SupplierDetail>).Item;
+            SupplierDetail supplier = (e as SelectedEventArg<SupplierDetail>)?.Item;
+            // Other parts raise the same event with other types; an edit with no supplier
+            // selected has nothing to change.
+            if (supplier == null || SelectedSupplier == null) return;
             // Compares the edited copy with the row as it sits in the list. If every field matches
             // again, the pending entry is dropped, so reverting an edit by hand leaves nothing to
             // save.

@@ -16,7 +16,7 @@ namespace QuaraRex.StockViews.Controls
     public class ProductCtrlModel : ViewModel
     {
          #region Private Fields
-        private StockItem _product;
+        private StockItem _product = new StockItem();
         #endregion
 
         #region Public Interface
@@ -155,6 +155,13 @@ namespace QuaraRex.StockViews.Controls
 
             switch (info)
             {
+                // The chosen supplier is written to the product.
+                case "SelectedSupplier":
+                    if (SelectedSupplier == null) break;
+                    SupplierID = SelectedSupplier.ID;
+                    SupplierName = SelectedSupplier.SupplierName;
+                    break;
+
                 case "GroupName":
                     _product.GroupName = GroupName;
                     break;
@@ -240,6 +247,7 @@ namespace QuaraRex.StockViews.Controls
             Location = value.Location;
             SupplierID = value.SupplierID;
             SupplierName = value.SupplierName;
+            SelectedSupplier = SupplierList.FirstOrDefault(x => x.ID == value.SupplierID);
             PartNumber = value.PartNumber;
             LabourItem = value.LabourItem;
             Description = value.Description;

@@ -10,7 +10,7 @@ namespace QuaraRex.SupplierViews.Controls
     /// </summary>
     public class SupplierCtrlModel : ViewModel
     {
-        SupplierDetail _supplier = null;
+        SupplierDetail _supplier = new SupplierDetail();
         public SupplierCtrlModel() : base()
         { }
         protected override void NotifyPropertyChanged(string info)
