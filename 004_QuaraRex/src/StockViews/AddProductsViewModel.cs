@@ -62,10 +62,13 @@ namespace QuaraRex.StockViews
             get { return GetValue<ObservableCollection<string>>(); }
             set { SetValue(value); }
         }
+        /// <summary>
+        /// The group is typed or chosen in one field, so a chosen name is the group name.
+        /// </summary>
         public string SelectedGroupName
         {
-            get { return Getstring(); }
-            set { SetValue(value); }
+            get { return GroupName; }
+            set { GroupName = value; }
         }
         public string GroupName
         {
