@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DatabaseInterface;
 using QuaraRex.Model;
+using QuaraRex.StaffProfiles;
 using QuaraRex.StockViews;
 using QuaraRex.StockViews.Controls;
 using QuaraRex.SupplierViews.Controls;
@@ -103,6 +104,32 @@ namespace Tests
 
             var edited = LastEdit<SupplierDetail>(() => editor.Telephone = "01234 567890");
             Assert.Equal(new object[] { 7, "Acme", "01234 567890" }, new object[] { edited.ID, edited.SupplierName, edited.Telephone });
+        }
+        [Fact]
+        public void StaffProfileIsSavedWithTheNextReferenceAndReadBack()
+        {
+            TestDatabase.Garage();
+            var profiles = DatabaseFactory.Model<StaffProfilesModel>();
+            var surname = Guid.NewGuid().ToString("N");
+            var added = new StaffDetailViewModel { StaffProfileRef = profiles.NewStaffProfileRef(), Firstname = "Ann" };
+            Assert.False(added.IsProfileValid());
+            added.Surname = surname;
+            added.DateOfBirth = new DateTime(1990, 5, 17);
+            added.HasLeft = true;
+            Assert.True(added.IsProfileValid());
+
+            int id = profiles.SetItem(added.GetProfile());
+            int number = int.Parse(added.StaffProfileRef.Replace("SPREF", ""));
+            Assert.Equal(StaffProfilesModel.StaffProfileRef(number + 1), profiles.NewStaffProfileRef());
+
+            // Read back into the editor as the profile list shows it; only an edit marks it changed.
+            var shown = new StaffDetailViewModel();
+            shown.UpdateView(profiles.GetItem(id));
+            Assert.Equal(new object[] { added.StaffProfileRef, "Ann", surname, new DateTime(1990, 5, 17), true },
+                new object[] { shown.StaffProfileRef, shown.Firstname, shown.Surname, shown.DateOfBirth.Date, shown.HasLeft });
+            Assert.False(shown.IsChanged);
+            shown.Mobile = "07700 900123";
+            Assert.True(shown.IsChanged);
         }
     }
 }

@@ -8,5 +8,7 @@ namespace QuaraRex.StaffProfiles
         {
             InitializeComponent();
         }
+
+        public StaffProfilesViewModel DataModel => DataContext as StaffProfilesViewModel;
     }
 }
