@@ -105,6 +105,7 @@ namespace Tests
             var edited = LastEdit<SupplierDetail>(() => editor.Telephone = "01234 567890");
             Assert.Equal(new object[] { 7, "Acme", "01234 567890" }, new object[] { edited.ID, edited.SupplierName, edited.Telephone });
         }
+
         [Fact]
         public void StaffProfileIsSavedWithTheNextReferenceAndReadBack()
         {
