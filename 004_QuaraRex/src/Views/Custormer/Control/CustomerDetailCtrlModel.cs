@@ -45,7 +45,7 @@ namespace QuaraRex.Views.Custormer.Control
 
             // A new record gets a reference before saving. An existing reference is kept.
             if(string.IsNullOrEmpty(found.CustomerRef)) 
-                found.CustomerRef = _customerDB.NewCustomerRef();
+                CustomerRef = found.CustomerRef = _customerDB.NewCustomerRef();
 
             // The id SetItem returns replaces ID, so a newly inserted record is matched by its
             // stored id afterwards.

@@ -161,6 +161,7 @@ namespace QuaraRex.Views.Vehicle.Control
             // supplied one.
             if (string.IsNullOrEmpty(dbItem.VehicleRef))
                 dbItem.VehicleRef = _vehicleDB.NewVehicleRef();
+            VehicleRef = dbItem.VehicleRef;
 
             dbItem.CustomerRef = CustomerRef;
 
@@ -276,20 +277,20 @@ namespace QuaraRex.Views.Vehicle.Control
             if(vehicle == null)
                 vehicle = _vehicleItem;
 
-            // Nothing changes when the selected item already matches both make and model exactly,
-            // which stops the notification loop through CarMakeItem.
+            // Nothing changes when the selected item already matches both the make and the model
+            // shown; the item is set only when it changes, which stops the notification loop
+            // through CarMakeItem.
             if (CarMakeItem != null)
-                if (CarMakeItem.CarMake.Equals(vehicle.CarMake) && CarMakeItem.CarModel.Equals(vehicle.CarModel))
+                if (CarMakeItem.CarMake.Equals(CarMake) && CarMakeItem.CarModel.Equals(CarModel))
                     return;
 
             var car = VehicleList.FirstOrDefault(x => x.CarMake.Trim().Equals(vehicle.CarMake.Trim()));
 
-            if (car != null)
+            if (car != null && car != CarMakeItem)
                 CarMakeItem = car;
 
-            // If no make matched and nothing was selected before, CarMakeItem is null and this
-            // throws.
-            UpdateCarModelItem(CarMakeItem.CarMake, vehicle.CarModel);
+            // If no make matched and nothing was selected before, the vehicle keeps its own make.
+            UpdateCarModelItem(CarMakeItem?.CarMake ?? vehicle.CarMake, vehicle.CarModel);
         }
 
         public void UpdateCarModelItem(string carMake, string carModel)

@@ -1,0 +1,142 @@
+using System;
+using System.Linq;
+using DatabaseInterface;
+using QuaraRex.Model;
+using QuaraRex.Views.Custormer.Control;
+using QuaraRex.Views.Vehicle.Control;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The customer and vehicle screens' detail models, as their windows drive them, on the
+    /// program's data factory.
+    /// </summary>
+    public class CustomerVehicleTests
+    {
+        private static string Unique()
+        {
+            return Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+        }
+
+        [Fact]
+        public void CustomerSavedByTheDetailControlKeepsItsReferenceAndIsFoundAgain()
+        {
+            TestDatabase.Garage();
+            var name = "Ann" + Unique();
+            var customer = new CustomerDetailCtrlModel();
+            customer.UpdateView(new CustomerDetail());
+            customer.Firstname = name;
+            customer.Surname = "Smith";
+            customer.Address = "1 High Street";
+            customer.PostCode = "AB1 2CD";
+            Assert.False(customer.HasChanged());
+            customer.Mobile = "07000 000000";
+            Assert.Equal(name + " Smith", customer.ContactName);
+            Assert.True(customer.HasChanged());
+
+            customer.Apply();
+            var reference = customer.CustomerRef;
+            Assert.StartsWith("CREF", reference);
+            Assert.False(customer.HasChanged());
+
+            // A stored customer keeps its contact name; a second save updates the same row.
+            customer.Surname = "Jones";
+            Assert.Equal(name + " Smith", customer.ContactName);
+            customer.Apply();
+            Assert.Equal(reference, customer.CustomerRef);
+            var stored = DatabaseFactory.Model<CustomerDetails>().GetItems().Where(x => x.FirstName == name).ToList();
+            Assert.Equal(new[] { reference + " Jones" }, stored.Select(x => x.CustomerRef + " " + x.Surname));
+
+            var found = new CustomerDetailCtrlModel();
+            found.UpdateView(reference);
+            Assert.Equal(new[] { name, "Jones", "AB1 2CD" }, new[] { found.Firstname, found.Surname, found.PostCode });
+        }
+
+        private static VehicleDetailCtrlModel NewVehicle(string regNumber)
+        {
+            // As AddNewVehicleView opens it: a blank vehicle, then the make list on load.
+            var vehicle = new VehicleDetailCtrlModel();
+            var blank = new VehicleDetail();
+            vehicle.UpdateView(blank);
+            vehicle.UpdateView();
+            vehicle.UpdateCarMakeItem(blank);
+            vehicle.RegNumber = regNumber;
+            vehicle.CustomerRef = "CREF" + Unique();
+            vehicle.Mileage = "1000";
+            return vehicle;
+        }
+
+        [Fact]
+        public void VehicleSavedByTheDetailControlUpdatesTheRowOfAStoredRegistration()
+        {
+            TestDatabase.Garage();
+            var reg = "Q" + Unique();
+            var make = "Make" + Unique();
+            var vehicle = NewVehicle(reg.ToLower().Insert(3, " "));
+            Assert.Equal(reg, vehicle.RegNumber);
+            Assert.False(vehicle.VehicleExists);
+            // A make and a model typed, as the editable lists hand them on.
+            vehicle.CarMakeText = make;
+            vehicle.CarModelText = "Estate";
+            Assert.Equal(new[] { make, "Estate" }, new[] { vehicle.CarMake, vehicle.CarModel });
+            Assert.True(vehicle.VehicleDetailsChanged());
+
+            vehicle.Apply();
+            var reference = vehicle.VehicleRef;
+            Assert.StartsWith("VREF", reference);
+            Assert.False(vehicle.VehicleDetailsChanged());
+
+            var again = NewVehicle(reg.Insert(2, " "));
+            Assert.True(again.VehicleExists);
+            // The stored make, picked from the list, brings its make and its models.
+            again.CarMakeItem = again.VehicleList.Single(x => x.CarMake == make);
+            Assert.Equal(make, again.CarMake);
+            Assert.Equal(new[] { "Estate" }, again.CarModelList.Select(x => x.CarModel));
+            again.Apply();
+            Assert.Equal(reference, again.VehicleRef);
+            var stored = DatabaseFactory.Model<VehicleDetails>().GetItems().Where(x => x.RegNumber == reg).ToList();
+            Assert.Equal(new[] { reference + " " + again.CustomerRef }, stored.Select(x => x.VehicleRef + " " + x.CustomerRef));
+
+            // A vehicle shown (as VehicleDetailView loads it) whose make is spelt unlike any entry
+            // of the make list keeps its own make and finds its models.
+            var shown = new VehicleDetailCtrlModel();
+            shown.UpdateView(new VehicleDetail { CarMake = make.ToLower(), CarModel = "Estate" });
+            shown.UpdateView();
+            Assert.Equal(make.ToLower(), shown.CarMake);
+            Assert.Equal(new[] { "Estate" }, shown.CarModelList.Select(x => x.CarModel));
+        }
+
+        [Fact]
+        public void CustomerVehiclesAreTheVehiclesOfItsReference()
+        {
+            TestDatabase.Garage();
+            var vehicles = DatabaseFactory.Model<VehicleDetails>();
+            var customer = new CustomerDetail { CustomerRef = "O'REF" + Unique() };
+            vehicles.SetItem(new VehicleDetail { CustomerRef = customer.CustomerRef, RegNumber = "R1" + Unique() });
+            vehicles.SetItem(new VehicleDetail { CustomerRef = customer.CustomerRef, RegNumber = "R2" + Unique() });
+            vehicles.SetItem(new VehicleDetail { CustomerRef = "CREF" + Unique(), RegNumber = "R3" + Unique() });
+
+            var found = vehicles.GetCustomerVehicle(customer);
+            Assert.Equal(new[] { "R1", "R2" }, found.Select(x => x.RegNumber.Substring(0, 2)).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void CustomerAndVehicleReferencesContinueTheirSeries()
+        {
+            var context = TestDatabase.NewSqlCompact();
+            var customers = new CustomerDetails(context);
+            var vehicles = new VehicleDetails(context);
+            Assert.Equal(new[] { "CREF0001", "VREF0001" }, new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef() });
+
+            customers.SetItem(new CustomerDetail { CustomerRef = "CREF0041" });
+            vehicles.SetItem(new VehicleDetail { VehicleRef = "VREF0041" });
+            Assert.Equal(new[] { "CREF0042", "VREF0042" }, new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef() });
+
+            // A reference that does not parse falls back to the table's largest ID plus one.
+            customers.SetItem(new CustomerDetail { CustomerRef = "X" });
+            vehicles.SetItem(new VehicleDetail { VehicleRef = "X" });
+            Assert.Equal(new[] { "CREF0003", "VREF0003" }, new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef() });
+        }
+    }
+}
