@@ -36,6 +36,7 @@ namespace QuaraRex.Views.Custormer
                 if (VehicleItem==null)
                 {
                     vehicle.CustomerRef = CustomerDataContext.CustomerRef;
+                    vehicle.CustomerID = CustomerDataContext.NewCustomer.ID;
                     _vehicleDB.SetItem(vehicle);
                     VehicleList = new ObservableCollection<VehicleDataGridItem>(_vehicleDataGridList.ResetList(RemoveVehicle));
                     VehicleItem = _vehicleDataGridList.FirstOrDefault(x => x.VehicleItem.ID == vehicle.ID);
@@ -58,8 +59,6 @@ namespace QuaraRex.Views.Custormer
             CustomerDataContext = new CustomerDetailCtrlModel();
             _vehicleDB = DatabaseFactory.Model<VehicleDetails>();
             _customerDB = DatabaseFactory.Model<CustomerDetails>();
-            // The database models must be set before UpdateView, because UpdateView(T) reads
-            // _customerDB when given a reference string.
             UpdateView(CustomerItem);
         }
 
@@ -96,7 +95,7 @@ namespace QuaraRex.Views.Custormer
             CustomerItem = item as CustomerDetail;
             if (item is string)
             {
-                CustomerItem = _customerDB.GetItems().FirstOrDefault(x => x.CustomerRef == item.ToString());
+                CustomerItem = DatabaseFactory.Model<CustomerDetails>().GetItems().FirstOrDefault(x => x.CustomerRef == item.ToString());
             }
             UpdateView(CustomerItem);
         }

@@ -237,16 +237,18 @@ namespace QuaraRex.Views.Vehicle
         void SelectCustomerCommandExecute(object param)
         {
             // Without a linked customer the user picks one and the vehicle takes its ID and
-            // reference. Otherwise the existing customer is opened for viewing or editing.
+            // reference, saved before the customer's vehicles are listed. Otherwise the existing
+            // customer is opened for viewing or editing.
             if (CustomerItem == null)
             {
                 SelectCustormerView _vehicleView = new SelectCustormerView();
                 _vehicleView.Owner = App.MainForm;
                 if (_vehicleView.ShowDialog() == true)
                 {
+                    VehicleItem.CustomerID = _vehicleView.DataModel.CustomerItem.ID;
+                    VehicleItem.CustomerRef = _vehicleView.DataModel.CustomerItem.CustomerRef;
+                    _vehicleDB.SetItem(VehicleItem);
                     CustomerItem = _vehicleView.DataModel.CustomerItem;
-                    VehicleItem.CustomerID = CustomerItem.ID;
-                    VehicleItem.CustomerRef = CustomerItem.CustomerRef;
                 }
             }
             else

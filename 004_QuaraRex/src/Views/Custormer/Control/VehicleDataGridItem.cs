@@ -47,9 +47,10 @@ namespace QuaraRex.Views.Custormer.Control
         {
             if (System.Windows.MessageBox.Show("Do you want to remove vehicle " + RegNumber + " ?", "Remove vehicle " + RegNumber + " ", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Exclamation) == System.Windows.MessageBoxResult.Yes)
             {
-                // Removing only unlinks the vehicle from the customer by clearing its reference;
-                // the vehicle record stays and is saved.
+                // Removing only unlinks the vehicle from the customer by clearing its reference
+                // and customer ID; the vehicle record stays and is saved.
                 VehicleItem.CustomerRef = string.Empty;
+                VehicleItem.CustomerID = -1;
                 DatabaseInterface.DatabaseFactory.Model<VehicleDetails>().SetItem(VehicleItem);
 
                 // Called after the save, so the owner drops a row that is already unlinked in

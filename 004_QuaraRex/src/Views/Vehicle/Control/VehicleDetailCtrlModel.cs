@@ -84,6 +84,7 @@ namespace QuaraRex.Views.Vehicle.Control
                 _customerItem = selectCustormerView.DataModel.CustomerItem;
                 // Setting CustomerRef triggers the notification handler, which copies the chosen
                 // customer's contact name.
+                CustomerID = _customerItem.ID;
                 CustomerRef = _customerItem.CustomerRef;
             }
         }
