@@ -183,8 +183,33 @@ namespace QuaraRex.ViewModels
 
         #region WorkInProgress
 
+        /// <summary>
+        /// Lists one row per work number, newest first; jobs whose invoice is paid are left out
+        /// unless IsShowAll is set.
+        /// </summary>
         private async void UpdateColumnsWorkInProgress()
         {
+            if (WorkInProgressColumnCollection == null)
+            {
+                WorkInProgressColumnCollection = new ObservableCollection<DataGridColumn>()
+                {
+                    NNDataGridColumn.TextColumn("Work number", "WorkNumber", 80),
+                    NNDataGridColumn.TextColumn("Date", "WorkDate", 130),
+                    NNDataGridColumn.TextColumn("Customer", "CustomerName", 130),
+                    NNDataGridColumn.TextColumn("Reg number", "CarRegNumber", 80),
+                    NNDataGridColumn.TextColumn("Description", "Description", 200)
+                };
+                NotifyPropertyChanged("WorkInProgressColumnCollection");
+            }
+
+            var invoices = DatabaseInterface.DatabaseFactory.Model<CustomerInvoice>().Data;
+            WorkInProgress = new ObservableCollection<WorkDetail>(DatabaseInterface.DatabaseFactory.Model<WorkDetails>().Data
+                .GroupBy(x => x.WorkNumber).Select(x => x.First())
+                .Where(x => IsShowAll || invoices.FirstOrDefault(i => i.WorkNumber == x.WorkNumber)?.InvoicePaid != true)
+                .OrderByDescending(x => x.WorkNumber));
+            NotifyPropertyChanged("WorkInProgress");
+            EnableShowAll = true;
+            NotifyPropertyChanged("EnableShowAll");
         }
 
         #endregion WorkInProgress
