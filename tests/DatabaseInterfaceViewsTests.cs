@@ -91,5 +91,36 @@ namespace Tests
             item.AppCodeItem = "Receptionist";
             Assert.Equal(new object[] { AccesLevelEnum.Administrator, "Administrator" }, new object[] { item.AccessLevel, item.AccessLevelString });
         }
+
+        /// <summary>
+        /// The backup copy of one table. DataTableName.Table, which the copy's constructor reads,
+        /// shows a MessageBox on error and so cannot load under Mono: the source rows are read as it
+        /// reads them ("SELECT * FROM" the table) and handed to the item, whose own code copies them.
+        /// </summary>
+        [Fact]
+        public void ProgressItemCopiesATableAndDatesBefore1900BecomeToday()
+        {
+            var source = TestDatabase.NewSqlCompact();
+            source.ExecuteSQL("CREATE TABLE Jobs ([ID] int IDENTITY(1,1) PRIMARY KEY, [Name] nvarchar(50), [Done] datetime)");
+            source.ExecuteSQL("INSERT INTO Jobs (Name, Done) VALUES (@Name, @Done)", new { Name = "Brakes", Done = new System.DateTime(1850, 1, 1) });
+            source.ExecuteSQL("INSERT INTO Jobs (Name, Done) VALUES (@Name, @Done)", new { Name = "Clutch", Done = new System.DateTime(2020, 5, 6) });
+            var target = TestDatabase.SqlCompact();
+            new SQLContext(target).CreateDatabase();
+            var destination = new DatabaseCtrlModel(target);
+
+            var item = new ProgressItem("Jobs");
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(ProgressItem).GetField("_destination", flags).SetValue(item, destination);
+            typeof(ProgressItem).GetField("_sourceTable", flags).SetValue(item, source.ExecuteSQL("SELECT * FROM Jobs"));
+            item.CreateTable();
+            typeof(ProgressItem).GetMethod("Start", flags).Invoke(item, null);
+
+            var rows = new SQLContext(target).ExecuteSQL("SELECT * FROM Jobs ORDER BY ID").Rows;
+            Assert.Equal(new[] { "Brakes", "Clutch" }, rows.Cast<System.Data.DataRow>().Select(x => x["Name"]));
+            Assert.Equal(System.DateTime.Today, ((System.DateTime)rows[0]["Done"]).Date);
+            Assert.Equal(new System.DateTime(2020, 5, 6), rows[1]["Done"]);
+            Assert.True(item.IsDone);
+            Assert.Equal("Jobs", destination.SelectedTable.TableName);
+        }
     }
 }
