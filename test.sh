@@ -8,6 +8,8 @@ if ! mysqladmin ping --silent 2>/dev/null; then
   for i in $(seq 60); do mysqladmin ping --silent 2>/dev/null && break; sleep 1; done
 fi
 mysql -uroot -e "CREATE DATABASE IF NOT EXISTS garage_test;
+  CREATE DATABASE IF NOT EXISTS garage_test2;
   CREATE USER IF NOT EXISTS 'garage'@'%' IDENTIFIED BY 'garage';
-  GRANT ALL ON garage_test.* TO 'garage'@'%';"
+  GRANT ALL ON garage_test.* TO 'garage'@'%';
+  GRANT ALL ON garage_test2.* TO 'garage'@'%';"
 dotnet test GarageSuite.sln

@@ -122,5 +122,41 @@ namespace Tests
             Assert.True(item.IsDone);
             Assert.Equal("Jobs", destination.SelectedTable.TableName);
         }
+
+        /// <summary>
+        /// Two MySQL databases on one server: each lists, finds and describes its own tables only,
+        /// a model creates its table beside a same-named one of the other database, and the backup
+        /// copies a table from one into the other (its source rows handed in as above).
+        /// </summary>
+        [Fact]
+        public void MySqlTablesAreTheConnectionsOwnAndBackupCopiesBetweenDatabases()
+        {
+            var garage = new SQLContext(TestDatabase.MySql());
+            var other = new SQLContext(TestDatabase.MySql(true));
+            string copied = TestDatabase.NewTableName("Copied"), created = TestDatabase.NewTableName("Created");
+            new Cars<Car>(other, copied).SetItem(new Car { RegNumber = "OTHER" });
+            new Cars<Car>(other, created);
+            var destination = new DatabaseCtrlModel(TestDatabase.MySql());
+            Assert.False(garage.TableExits(copied));
+            Assert.DoesNotContain(copied, destination.TableList.Select(x => x.TableName));
+
+            var model = new Cars<Car>(garage, created);
+            model.SetItem(new Car { RegNumber = "HERE" });
+            Assert.Equal(other.GetColumnNames(created).Count(), garage.GetColumnNames(created).Count());
+
+            var item = new ProgressItem(copied);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(ProgressItem).GetField("_destination", flags).SetValue(item, destination);
+            typeof(ProgressItem).GetField("_sourceTable", flags).SetValue(item, other.ExecuteSQL("SELECT * FROM " + copied));
+            item.CreateTable();
+            typeof(ProgressItem).GetMethod("Start", flags).Invoke(item, null);
+            Assert.Equal(new object[] { "OTHER" }, garage.ExecuteSQL("SELECT RegNumber FROM " + copied).Rows.Cast<System.Data.DataRow>().Select(x => x[0]));
+
+            foreach (var table in new[] { copied, created })
+            {
+                garage.DeleteTable(table);
+                other.DeleteTable(table);
+            }
+        }
     }
 }

@@ -51,13 +51,14 @@ namespace Tests
             }
         }
 
-        public static NewLoginDetail MySql()
+        /// <param name="second">the second database on the same server, which test.sh also grants</param>
+        public static NewLoginDetail MySql(bool second = false)
         {
             return new NewLoginDetail(DatabaseTypeEnum.MySQL)
             {
                 IP = Setting("HOST", "127.0.0.1"),
                 Port = Setting("PORT", "3306"),
-                DataSource = Setting("DATABASE", "garage_test"),
+                DataSource = second ? Setting("DATABASE2", "garage_test2") : Setting("DATABASE", "garage_test"),
                 UserName = Setting("USER", "garage"),
                 Password = Setting("PASSWORD", "garage")
             };

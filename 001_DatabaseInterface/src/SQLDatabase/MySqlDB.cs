@@ -128,10 +128,8 @@ namespace DatabaseInterface.SQLDatabase
     {
       string SQL = "SELECT * " +
         "FROM INFORMATION_SCHEMA.COLUMNS " +
-      "WHERE TABLE_NAME = @tableName";
+      "WHERE TABLE_NAME = @tableName AND TABLE_SCHEMA = DATABASE()";
       DataTable data = ExecuteQuery(SQL, new MySqlParameter("@tableName", tableName));
-      // Matches on table name only, so columns of a same-named table in another schema are
-      // returned as well.
       return data?.Rows.Cast<DataRow>();
     }
 
@@ -140,10 +138,8 @@ namespace DatabaseInterface.SQLDatabase
       string SQL =
       "SELECT TABLE_NAME " +
       "\r\n FROM INFORMATION_SCHEMA.TABLES " +
-      "\r\n WHERE TABLE_NAME = @tableName";
+      "\r\n WHERE TABLE_NAME = @tableName AND TABLE_SCHEMA = DATABASE()";
 
-      // Also not limited to the current schema, so a table of that name in any visible schema
-      // counts as existing.
       return ExecuteQuery(SQL, new MySqlParameter("@tableName", TableName)).Rows.Count > 0;
     }
 
@@ -391,7 +387,7 @@ namespace DatabaseInterface.SQLDatabase
       {
         string Sql = "SELECT TABLE_NAME "
                      + " FROM INFORMATION_SCHEMA.TABLES "
-                     + " WHERE TABLE_TYPE = 'BASE TABLE' ORDER BY TABLE_NAME ASC";
+                     + " WHERE TABLE_TYPE = 'BASE TABLE' AND TABLE_SCHEMA = DATABASE() ORDER BY TABLE_NAME ASC";
 
         List<string> Tables = new List<string>();
         // With no rows the loop adds nothing and an empty list is returned.
