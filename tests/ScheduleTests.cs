@@ -93,6 +93,28 @@ namespace Tests
             Assert.Equal(22, job.SummaryTotal, 6);
         }
 
+        /// <summary>
+        /// The "JobSheet" skin's script (compiled into the tests, as the program compiles it at run
+        /// time): new lines carry the IDs the work-to-do dialog finds the customer and vehicle by.
+        /// </summary>
+        [Fact]
+        public void JobSheetLinesTakeTheBookingsCustomerAndVehicleIds()
+        {
+            TestDatabase.Garage();
+            var customer = new CustomerDetail { CustomerRef = "CREF-" + Guid.NewGuid().ToString("N"), ContactName = "A Driver" };
+            DatabaseFactory.Model<CustomerDetails>().SetItem(customer);
+            var vehicle = new VehicleDetail { VehicleRef = "VREF-" + Guid.NewGuid().ToString("N"), CustomerID = customer.ID, RegNumber = "AB12 CDE" };
+            DatabaseFactory.Model<VehicleDetails>().SetItem(vehicle);
+            var sheet = new QuaraRex.Skins.JobSheetViewModel();
+            sheet.UpdateView(new BookAppointment { CustomerRef = customer.CustomerRef, VehicleRef = vehicle.VehicleRef });
+
+            sheet.Lines.Add(new WorkDetail { Description = "Brakes" });
+
+            var line = sheet.GetCollection<WorkDetail>().Single();
+            Assert.Equal(new[] { customer.ID, vehicle.ID }, new[] { line.CustomerID, line.VehicleID });
+            Assert.True(customer.ID > 0 && vehicle.ID > 0);
+        }
+
         [Fact]
         public void UnpaidListHidesAPaidJobUnlessShowAll()
         {

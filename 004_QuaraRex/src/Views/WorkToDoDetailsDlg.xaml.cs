@@ -18,7 +18,7 @@ namespace QuaraRex.Views
     public partial class WorkToDoDetailsDlg : Window
     {
         /// <summary>
-        /// Set nowhere in this file; the Search Part Number button has no handler here.
+        /// Set once a part found by Search Part Number has been added as a line.
         /// </summary>
         bool _partNumberSelected = false;
         DispatcherTimer _refreshTimer;
@@ -93,6 +93,22 @@ namespace QuaraRex.Views
         {
             _refreshTimer.Start();
         }
+        /// <summary>
+        /// The part chosen in the stock search (OK) becomes a new line of the job with its part
+        /// number, description and price, as in repair details.
+        /// </summary>
+        void OnSearchPartNumberClick(object sender, RoutedEventArgs e)
+        {
+            var search = new QuaraRex.StockViews.SearchStockView { Owner = this };
+            if (search.ShowDialog() != true)
+                return;
+
+            var stock = search.DataModel.SelectedStockItem;
+            ViewModel.WorkList.Add(new WorkDetail { PartNumber = stock.PartNumber, Description = stock.Description, UnitPrice = stock.UnitRetailPrice, Qty = 1 });
+            ViewModel.SetPropertyChanged("WorkList");
+            _partNumberSelected = true;
+            CalculateTotalPrice();
+        }
         #endregion
         void OnCalculateTimer(object sender, EventArgs e)
         {
@@ -110,7 +126,7 @@ namespace QuaraRex.Views
             }
         }
         /// <summary>
-        /// Sums price times quantity for every grid item, and VAT per item at its own percentage;
+        /// Sums price times quantity (DQty, or Qty when DQty is 0) for every grid item, and VAT per item at its own percentage;
         /// items with zero or negative VAT add nothing to the VAT total. For example, qty 2 at
         /// 10.00 with VAT 20 gives cost 20.00, VAT 4.00 and total 24.00. Figures use invariant
         /// culture, so the decimal point is always a full stop.
@@ -123,7 +139,8 @@ namespace QuaraRex.Views
                 double VatTotal = 0;
                 foreach (WorkDetail item in _dataGrid.Items.SourceCollection)
                 {
-                    double itemTotal = item.UnitPrice * item.Qty;
+                    // The quantity WorkDetail.Total uses: DQty, or Qty when DQty is 0.
+                    double itemTotal = item.UnitPrice * (item.DQty == 0 ? item.Qty : item.DQty);
                     costTotal += itemTotal;
                     if (item.VAT > 0) VatTotal += (itemTotal * item.VAT / 100.0);
                 }

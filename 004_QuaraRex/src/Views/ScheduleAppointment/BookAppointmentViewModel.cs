@@ -77,10 +77,10 @@ namespace QuaraRex.Views.ScheduleAppointment
         }
         private void RemoveAppCommandExecute(object param)
         {
-            // The window only sets this flag and closes; deleting the booking is left to whoever
-            // opened the window.
+            // The window only sets this flag and closes as Cancel does, storing nothing pending;
+            // deleting a stored booking is left to whoever opened the window.
             Remove = true;
-            CloseExecute(null);
+            CancelExecute(null);
         }
         public bool Remove { get; private set; }
 

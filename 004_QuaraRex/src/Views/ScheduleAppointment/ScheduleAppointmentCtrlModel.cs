@@ -108,7 +108,8 @@ namespace QuaraRex.Views.ScheduleAppointment
 			view.DataModel.BookInDateTime = time.Date;
             switch (view.ShowDialog())
             {
-                case true:
+                // A booking that was not stored (not valid) draws no tile.
+                case true when view.DataModel.ID > 0:
                     // Kept in the list so the new tile is shown again when the calendar is
                     // redrawn.
                     _bookingList.Add(new BookingTextBlock(SetBookingDate, view.DataModel.NewBookAppointment));

@@ -49,13 +49,17 @@ namespace QuaraRex.Skins
         }
 
         /// <summary>
-        /// New lines take the booking's customer, vehicle and date.
+        /// New lines take the booking's customer (ID and ref), vehicle (ID and ref) and date.
         /// </summary>
         public IEnumerable<T> GetCollection<T>()
         {
+            CustomerDetail customer = DatabaseFactory.Model<CustomerDetails>().Data.FirstOrDefault(x => x.CustomerRef == _appointment.CustomerRef);
+            VehicleDetail vehicle = DatabaseFactory.Model<VehicleDetails>().Data.FirstOrDefault(x => x.VehicleRef == _appointment.VehicleRef);
             foreach (WorkDetail line in Lines.Where(x => x.ID < 1))
             {
+                line.CustomerID = customer == null ? 0 : customer.ID;
                 line.CustomerRef = _appointment.CustomerRef;
+                line.VehicleID = vehicle == null ? 0 : vehicle.ID;
                 line.VehicleRef = _appointment.VehicleRef;
                 line.CustomerName = _appointment.FirstName + " " + _appointment.Surname;
                 line.CarRegNumber = _appointment.RegNumber;
