@@ -107,6 +107,37 @@ namespace Tests
             Assert.Equal(new[] { "Estate" }, shown.CarModelList.Select(x => x.CarModel));
         }
 
+        /// <summary>
+        /// A stored vehicle shown as VehicleDetailView loads it: the make list arrives, its ComboBox
+        /// selects the entry at the index it is bound to (as WPF does with SelectedIndex), then the
+        /// page picks the vehicle's make.
+        /// </summary>
+        [Fact]
+        public void StoredVehicleShowsAndKeepsItsOwnMakeAndModelUntilAnotherIsPicked()
+        {
+            TestDatabase.Garage();
+            var vehicles = DatabaseFactory.Model<VehicleDetails>();
+            var other = "First" + Unique();
+            vehicles.SetItem(new VehicleDetail { CarMake = other, CarModel = "Focus", RegNumber = "F" + Unique() });
+            var make = "Make" + Unique();
+            var stored = new VehicleDetail { CarMake = make, CarModel = "Astra", RegNumber = "A" + Unique(), CustomerRef = "CREF" + Unique(), Mileage = "1000" };
+            vehicles.SetItem(stored);
+
+            var shown = new VehicleDetailCtrlModel();
+            shown.UpdateView(stored);
+            shown.UpdateView();
+            if (shown.CarMakeIndex >= 0)
+                shown.CarMakeItem = shown.VehicleList[shown.CarMakeIndex];
+            shown.UpdateCarMakeItem(stored);
+            Assert.Equal(new[] { make, "Astra", make, "Astra" }, new[] { shown.CarMake, shown.CarModel, shown.CarMakeItem.CarMake, shown.CarModeltem.CarModel });
+            Assert.False(shown.VehicleDetailsChanged());
+
+            shown.CarMakeItem = shown.VehicleList.Single(x => x.CarMake == other);
+            Assert.True(shown.VehicleDetailsChanged());
+            shown.Apply();
+            Assert.Equal(new[] { other, "Focus" }, new[] { vehicles.GetItem(stored.ID).CarMake, vehicles.GetItem(stored.ID).CarModel });
+        }
+
         [Fact]
         public void CustomerVehiclesAreTheVehiclesOfItsReference()
         {

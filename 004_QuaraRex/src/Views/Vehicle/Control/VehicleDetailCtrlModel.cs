@@ -219,7 +219,9 @@ namespace QuaraRex.Views.Vehicle.Control
             CustomerID = data.CustomerID;
             CustomerRef = data.CustomerRef;
 
-            // An empty make or model selects the first list entry instead of setting text.
+            // An empty make or model selects the first list entry instead of setting text; a stored
+            // one selects no entry by index, so the lists' arrival leaves it to UpdateCarMakeItem.
+            CarMakeIndex = CarModelIndex = -1;
             if (string.IsNullOrEmpty(data.CarMake))
                 CarMakeIndex = 0;
             else
