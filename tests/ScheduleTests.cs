@@ -101,7 +101,7 @@ namespace Tests
         public void JobSheetLinesTakeTheBookingsCustomerAndVehicleIds()
         {
             TestDatabase.Garage();
-            var customer = new CustomerDetail { CustomerRef = "CREF-" + Guid.NewGuid().ToString("N"), ContactName = "A Driver" };
+            var customer = new CustomerDetail { CustomerRef = "CREF-" + Guid.NewGuid().ToString("N"), ContactName = "Job " + Guid.NewGuid().ToString("N") };
             DatabaseFactory.Model<CustomerDetails>().SetItem(customer);
             var vehicle = new VehicleDetail { VehicleRef = "VREF-" + Guid.NewGuid().ToString("N"), CustomerID = customer.ID, RegNumber = "AB12 CDE" };
             DatabaseFactory.Model<VehicleDetails>().SetItem(vehicle);
