@@ -97,6 +97,17 @@ namespace Tests
         /// shows a MessageBox on error and so cannot load under Mono: the source rows are read as it
         /// reads them ("SELECT * FROM" the table) and handed to the item, whose own code copies them.
         /// </summary>
+        private static ProgressItem Copy(string table, SQLContext source, DatabaseCtrlModel destination)
+        {
+            var item = new ProgressItem(table);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(ProgressItem).GetField("_destination", flags).SetValue(item, destination);
+            typeof(ProgressItem).GetField("_sourceTable", flags).SetValue(item, source.ExecuteSQL("SELECT * FROM " + table));
+            item.CreateTable();
+            typeof(ProgressItem).GetMethod("Start", flags).Invoke(item, null);
+            return item;
+        }
+
         [Fact]
         public void ProgressItemCopiesATableAndDatesBefore1900BecomeToday()
         {
@@ -108,12 +119,7 @@ namespace Tests
             new SQLContext(target).CreateDatabase();
             var destination = new DatabaseCtrlModel(target);
 
-            var item = new ProgressItem("Jobs");
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            typeof(ProgressItem).GetField("_destination", flags).SetValue(item, destination);
-            typeof(ProgressItem).GetField("_sourceTable", flags).SetValue(item, source.ExecuteSQL("SELECT * FROM Jobs"));
-            item.CreateTable();
-            typeof(ProgressItem).GetMethod("Start", flags).Invoke(item, null);
+            var item = Copy("Jobs", source, destination);
 
             var rows = new SQLContext(target).ExecuteSQL("SELECT * FROM Jobs ORDER BY ID").Rows;
             Assert.Equal(new[] { "Brakes", "Clutch" }, rows.Cast<System.Data.DataRow>().Select(x => x["Name"]));
@@ -126,7 +132,7 @@ namespace Tests
         /// <summary>
         /// Two MySQL databases on one server: each lists, finds and describes its own tables only,
         /// a model creates its table beside a same-named one of the other database, and the backup
-        /// copies a table from one into the other (its source rows handed in as above).
+        /// copies a table from one into the other (through Copy).
         /// </summary>
         [Fact]
         public void MySqlTablesAreTheConnectionsOwnAndBackupCopiesBetweenDatabases()
@@ -144,12 +150,7 @@ namespace Tests
             model.SetItem(new Car { RegNumber = "HERE" });
             Assert.Equal(other.GetColumnNames(created).Count(), garage.GetColumnNames(created).Count());
 
-            var item = new ProgressItem(copied);
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            typeof(ProgressItem).GetField("_destination", flags).SetValue(item, destination);
-            typeof(ProgressItem).GetField("_sourceTable", flags).SetValue(item, other.ExecuteSQL("SELECT * FROM " + copied));
-            item.CreateTable();
-            typeof(ProgressItem).GetMethod("Start", flags).Invoke(item, null);
+            Copy(copied, other, destination);
             Assert.Equal(new object[] { "OTHER" }, garage.ExecuteSQL("SELECT RegNumber FROM " + copied).Rows.Cast<System.Data.DataRow>().Select(x => x[0]));
 
             foreach (var table in new[] { copied, created })

@@ -126,10 +126,10 @@ namespace QuaraRex.Views
             }
         }
         /// <summary>
-        /// Sums price times quantity (DQty, or Qty when DQty is 0) for every grid item, and VAT per item at its own percentage;
-        /// items with zero or negative VAT add nothing to the VAT total. For example, qty 2 at
-        /// 10.00 with VAT 20 gives cost 20.00, VAT 4.00 and total 24.00. Figures use invariant
-        /// culture, so the decimal point is always a full stop.
+        /// Sums price times quantity (DQty, or Qty when DQty is 0) for every grid item, and VAT per
+        /// item at its own percentage; items with zero or negative VAT add nothing to the VAT total.
+        /// For example, qty 2 at 10.00 with VAT 20 gives cost 20.00, VAT 4.00 and total 24.00.
+        /// Figures use invariant culture, so the decimal point is always a full stop.
         /// </summary>
         void CalculateTotalPrice()
         {
@@ -139,7 +139,6 @@ namespace QuaraRex.Views
                 double VatTotal = 0;
                 foreach (WorkDetail item in _dataGrid.Items.SourceCollection)
                 {
-                    // The quantity WorkDetail.Total uses: DQty, or Qty when DQty is 0.
                     double itemTotal = item.UnitPrice * (item.DQty == 0 ? item.Qty : item.DQty);
                     costTotal += itemTotal;
                     if (item.VAT > 0) VatTotal += (itemTotal * item.VAT / 100.0);
