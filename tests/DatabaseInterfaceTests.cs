@@ -40,6 +40,15 @@ namespace Tests
         }
     }
 
+    /// <summary>A row type whose key is declared last.</summary>
+    public class Part : IDataRow
+    {
+        [DisplayName("Name")]
+        public string Name { get; set; } = string.Empty;
+        [Description("PRIMARY KEY")]
+        public int ID { get; set; } = -1;
+    }
+
     public class ListedRow
     {
         public int Count { get; set; } = 5;
@@ -86,6 +95,44 @@ namespace Tests
 
             model.DeleteTable();
             Assert.False(context.TableExits(table));
+        }
+
+        [Theory]
+        [InlineData(DatabaseTypeEnum.SQLCompact)]
+        [InlineData(DatabaseTypeEnum.MySQL)]
+        public void ModelWithItsKeyDeclaredLastInsertsAndUpdates(DatabaseTypeEnum type)
+        {
+            var model = new Cars<Part>(TestDatabase.Context(type), TestDatabase.NewTableName("Parts"));
+            int id = model.SetItem(new Part { Name = "Brake pad" });
+            model.SetItem(new Part { ID = id, Name = "Brake disc" });
+            Assert.Equal("Brake disc", model.GetItem(id).Name);
+            model.DeleteTable();
+        }
+
+        /// <summary>
+        /// A table's own rows (DataTableModel): the key column last, and a column "D" whose name
+        /// lies inside "ID", which an update changes.
+        /// </summary>
+        [Theory]
+        [InlineData(DatabaseTypeEnum.SQLCompact)]
+        [InlineData(DatabaseTypeEnum.MySQL)]
+        public void TableRowWithItsKeyLastIsInsertedAndUpdated(DatabaseTypeEnum type)
+        {
+            var model = new DataTableModel(type == DatabaseTypeEnum.MySQL ? TestDatabase.MySql() : TestDatabase.SqlCompact());
+            if (type == DatabaseTypeEnum.SQLCompact) model.DB.CreateDatabase();
+            var rows = new System.Data.DataTable(TestDatabase.NewTableName("Parts"));
+            rows.Columns.Add("D", typeof(int));
+            rows.Columns.Add("Name", typeof(string));
+            rows.Columns.Add("ID", typeof(int));
+            model.DB.ExecuteSQL(model.DB.CreateTableScript(rows, "ID"));
+            var row = rows.Rows.Add(4, "Brake pad", 0);
+            model.SetItem(row);
+            row["D"] = 5;
+            row["Name"] = "Brake disc";
+            model.SetItem(row);
+            var stored = model.GetTable(rows.TableName).Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal(new object[] { 5, "Brake disc" }, new[] { stored["D"], stored["Name"] });
+            model.DB.DeleteTable(rows.TableName);
         }
 
         [Fact]

@@ -205,7 +205,7 @@ namespace DatabaseInterface.SQLDatabase
                 if (item.Name == primaryKey)
                     continue;
                 tmpStr = item.Name ?? "";
-                if (item != infos.Last())
+                if (item != infos.Last(x => x.Name != primaryKey))
                     tmpStr = tmpStr + ", " + Environment.NewLine;
                 columns.Append(tmpStr);
                 values.Append("@" + tmpStr);
@@ -220,7 +220,7 @@ namespace DatabaseInterface.SQLDatabase
 
         /// <summary>
         /// Same layout as the generic overload, but the columns come from the row's table. The
-        /// comma is decided by comparing names against the last column.
+        /// comma is decided by comparing against the last column other than the key.
         /// </summary>
         public string InsertSql(DataRow row, string primaryKey)
         {
@@ -236,7 +236,7 @@ namespace DatabaseInterface.SQLDatabase
                 if (column.ColumnName == primaryKey)
                     continue;
                 tmpStr = column.ColumnName ?? "";
-                if (column.ColumnName != row.Table.Columns[row.Table.Columns.Count - 1].ColumnName)
+                if (column != row.Table.Columns.Cast<DataColumn>().Last(x => x.ColumnName != primaryKey))
                     tmpStr = tmpStr + ", " + Environment.NewLine;
                 columns.Append(tmpStr);
                 values.Append("@" + tmpStr);
@@ -260,7 +260,7 @@ namespace DatabaseInterface.SQLDatabase
             foreach (PropertyInfo item in infos)
             {
                 tmpStr = " " + item.Name + " = @" + item.Name;
-                if (item != infos.Last())
+                if (item != infos.LastOrDefault(x => !primaryKey.Contains(x.Name)))
                     tmpStr = tmpStr + ", " + Environment.NewLine;
                 // Each property name is tested against the array elements, so a property counts as
                 // a key only on an exact name match.
@@ -290,11 +290,9 @@ namespace DatabaseInterface.SQLDatabase
             foreach (DataColumn column in row.Table.Columns)
             {
                 tmpStr = " " + column.ColumnName + " = @" + column.ColumnName;
-                if (column.ColumnName != row.Table.Columns[row.Table.Columns.Count - 1].ColumnName)
+                if (column != row.Table.Columns.Cast<DataColumn>().LastOrDefault(x => x.ColumnName != primaryKey))
                     tmpStr = tmpStr + ", " + Environment.NewLine;
-                // primaryKey is a string here, so Contains is a substring test. Any column whose
-                // name appears inside primaryKey is placed in WHERE.
-                if (primaryKey.Contains(column.ColumnName))
+                if (column.ColumnName == primaryKey)
                 {
                     if (primaryString.Length < 1)
                         primaryString.Append((Environment.NewLine + " WHERE" + tmpStr).Replace(",", ""));

@@ -291,10 +291,9 @@ namespace DatabaseInterface.SQLDatabase
       foreach (PropertyInfo inf in info)
       {
         sql = " " + inf.Name + " = @" + inf.Name;
-        // The separator is decided by position in the full list, so when the last property is a
-        // key the final SET item ends with a stray comma, and keys lose their comma through
-        // Replace.
-        if (inf != info.Last())
+        // The separator is decided by position among the properties that are not keys, so the
+        // final SET item has none; keys lose their comma through Replace.
+        if (inf != info.LastOrDefault(x => !primaryKey.Contains(x.Name)))
           sql += ", " + Environment.NewLine;
 
         if (primaryKey.Contains(inf.Name))
@@ -331,9 +330,8 @@ namespace DatabaseInterface.SQLDatabase
         // The text appended to columns also feeds values, so each value becomes "@Name" with the
         // same separator.
         sql = inf.Name ?? "";
-        // The skipped primary key still counts in the Last() check, so if it is the last property
-        // a trailing comma is left before ")".
-        if (inf != info.Last())
+        // The skipped primary key does not count in the Last() check, so no comma is left before ")".
+        if (inf != info.Last(x => x.Name != primaryKey))
           sql += ", " + Environment.NewLine;
 
         columns.Append(sql);
