@@ -49,6 +49,14 @@ namespace Tests
         public int ID { get; set; } = -1;
     }
 
+    public class Tagged : IDataRow
+    {
+        [Description("PRIMARY KEY")]
+        public int ID { get; set; } = -1;
+        [DisplayName("Tag")]
+        public Guid Tag { get; set; }
+    }
+
     public class ListedRow
     {
         public int Count { get; set; } = 5;
@@ -133,6 +141,16 @@ namespace Tests
             var stored = model.GetTable(rows.TableName).Rows.Cast<System.Data.DataRow>().Single();
             Assert.Equal(new object[] { 5, "Brake disc" }, new[] { stored["D"], stored["Name"] });
             model.DB.DeleteTable(rows.TableName);
+        }
+
+        [Fact]
+        public void MySqlModelStoresAGuid()
+        {
+            var model = new Cars<Tagged>(new SQLContext(TestDatabase.MySql()), TestDatabase.NewTableName("Tagged"));
+            var tag = Guid.NewGuid();
+            int id = model.SetItem(new Tagged { Tag = tag });
+            Assert.Equal(tag, model.GetItem(id).Tag);
+            model.DeleteTable();
         }
 
         [Fact]

@@ -182,7 +182,7 @@ namespace DatabaseInterface.SQLDatabase
         case "DateTime":
           return "datetime";
         case "Guid":
-          return "uniqueidentifier";
+          return "char(36)";
         case "Object":
           return "variant";
         case "String":
