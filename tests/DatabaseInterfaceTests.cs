@@ -38,6 +38,8 @@ namespace Tests
         public Cars(IDatabaseContext db, string table) : base(table, db)
         {
         }
+
+        public void ClearRows() => Clear();
     }
 
     /// <summary>A row type whose key is declared last.</summary>
@@ -151,6 +153,34 @@ namespace Tests
             int id = model.SetItem(new Tagged { Tag = tag });
             Assert.Equal(tag, model.GetItem(id).Tag);
             model.DeleteTable();
+        }
+
+        [Fact]
+        public void ClearDeletesEveryRow()
+        {
+            var model = new Cars<Car>(TestDatabase.NewSqlCompact(), "Cars");
+            model.SetItem(new Car { RegNumber = "AB12 CDE" });
+            model.SetItem(new Car { RegNumber = "XY99 ZZZ" });
+            model.ClearRows();
+            Assert.Empty(model.GetItems());
+        }
+
+        /// <summary>A row another model (another writer) added is updated through this one.</summary>
+        [Fact]
+        public void UpdateOfARowLoadedElsewhereIsKept()
+        {
+            var context = TestDatabase.NewSqlCompact();
+            var model = new Cars<Car>(context, "Cars");
+            var other = new Cars<Car>(context, "Cars");
+            int id = model.SetItem(new Car { RegNumber = "AB12 CDE" });
+            other.SetItem(new Car { ID = id, RegNumber = "XY99 ZZZ" });
+            Assert.Equal("XY99 ZZZ", other.Data.Single().RegNumber);
+        }
+
+        [Fact]
+        public void ModelOnAMissingFileThrows()
+        {
+            Assert.ThrowsAny<Exception>(() => new Cars<Car>(new SQLContext(TestDatabase.SqlCompact()), "Cars"));
         }
 
         [Fact]

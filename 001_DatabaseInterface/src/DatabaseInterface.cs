@@ -681,22 +681,26 @@ namespace DatabaseInterface
             try
             {
                 // The cast yields null for contexts that are not SQLContext; the null DB then
-                // throws in CreateTable and the empty catch below hides it, so no rows load.
+                // throws in CreateTable, and the catch below passes that on.
                 DB = db as SQLContext;
                 if (CreateTable())
                 {
                     GetAsyncData();
                 }
             }
-            catch (SqlCeInvalidDatabaseFormatException ex)
+            catch (Exception ex) when (ex.InnerException is SqlCeInvalidDatabaseFormatException)
             {
-                // When the database file is in an older SQL Compact format, the context is
-                // replaced by the upgraded one; rows are not loaded in this path.
-                DB = SqlCompactDatabase.UpgradeDatabase(DB as SQLContext, ex.Message);
+                // When the database file is in an older SQL Compact format (SQLContext wraps the
+                // error), the context is replaced by the upgraded one and the rows are loaded.
+                DB = SqlCompactDatabase.UpgradeDatabase(DB as SQLContext, ex.InnerException.Message);
+                if (CreateTable())
+                {
+                    GetAsyncData();
+                }
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
@@ -718,7 +722,7 @@ namespace DatabaseInterface
 
         protected virtual void Clear()
         {
-            foreach (var item in GetItems())
+            foreach (var item in GetItems().ToList())
             {
                 DeleteItem(item.ID);
             }
@@ -841,11 +845,10 @@ namespace DatabaseInterface
             {
                 sql = DB.UPDATESql<TType>(TableName, "ID");
                 DB.ExecuteSQL(sql, value);
-                // Assumes the row was loaded into _data; if it is absent, IndexOf returns -1 and
-                // the indexer throws, although the database update has already run.
+                // A row not loaded into _data (added by another writer) is added to it.
                 var old = _data.FirstOrDefault(x => x.ID == value.ID);
                 int index = _data.IndexOf(old);
-                _data[index] = value;
+                if (index < 0) _data.Add(value); else _data[index] = value;
             }
             // Short pause after every save before the ID is returned.
             System.Threading.Thread.Sleep(10);
