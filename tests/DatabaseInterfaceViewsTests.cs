@@ -129,6 +129,20 @@ namespace Tests
             Assert.Equal("Jobs", destination.SelectedTable.TableName);
         }
 
+        [Fact]
+        public void ProgressItemCopiesATableWithTextKeys()
+        {
+            var source = TestDatabase.NewSqlCompact();
+            source.ExecuteSQL("CREATE TABLE Parts ([ID] nvarchar(10) PRIMARY KEY, [Name] nvarchar(50))");
+            source.ExecuteSQL("INSERT INTO Parts (ID, Name) VALUES (@ID, @Name)", new { ID = "BP-1", Name = "Brake pad" });
+            var target = TestDatabase.SqlCompact();
+            new SQLContext(target).CreateDatabase();
+
+            Copy("Parts", source, new DatabaseCtrlModel(target));
+
+            Assert.Equal(new object[] { "Brake pad" }, new SQLContext(target).ExecuteSQL("SELECT Name FROM Parts").Rows.Cast<System.Data.DataRow>().Select(x => x[0]));
+        }
+
         /// <summary>
         /// Two MySQL databases on one server: each lists, finds and describes its own tables only,
         /// a model creates its table beside a same-named one of the other database, and the backup

@@ -200,8 +200,8 @@ namespace DatabaseInterface
             // model's TableName for later GetTable calls.
             TableName = row.Table.TableName;
             var sql = "";
-            var table = DB.ExecuteSQL("SELECT * FROM " + TableName +
-                           $"\r\n WHERE ID = {row["ID"]}");
+            var table = DB.ExecuteQuery("SELECT * FROM " + TableName +
+                           "\r\n WHERE ID = @ID", row);
             // No row with this ID means insert, otherwise update; a new row's ID is overwritten
             // with the stored one, so the caller's row keeps the database key.
             if (table.Rows.Count == 0)
@@ -334,8 +334,8 @@ namespace DatabaseInterface
         {
             var sql = "";
             row.Table.TableName = TableName;
-            var table = DB.ExecuteSQL("SELECT * FROM " + TableName +
-                           $"\r\n WHERE ID = {row["ID"]}");
+            var table = DB.ExecuteQuery("SELECT * FROM " + TableName +
+                           "\r\n WHERE ID = @ID", row);
             if (table.Rows.Count == 0)
             {
                 sql = DB.InsertSql(row, "ID");

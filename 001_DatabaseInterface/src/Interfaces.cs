@@ -63,6 +63,7 @@ namespace DatabaseInterface
         DataTable ExecuteSQL(string sql);
         IEnumerable<T> ExecuteSQL<T>(string sql);
         void ExecuteSQL(string sql, object value);
+        DataTable ExecuteQuery(string sql, DataRow row);
         IEnumerable<DataRow> GetColumnNames(string columnName);
         string InsertSql<T>(string table, string primaryKey);
         string InsertSql(DataRow row, string primaryKey);

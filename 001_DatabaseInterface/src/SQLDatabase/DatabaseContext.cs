@@ -26,6 +26,7 @@ namespace DatabaseInterface.SQLDatabase
         public abstract void CreateDatabase();
         public abstract DataTable ExecuteSQL(string sql);
         public abstract void ExecuteSQL(string sql, object value);
+        public abstract DataTable ExecuteQuery(string sql, DataRow row);
         public abstract IEnumerable<DataRow> GetColumnNames(string columnName);
         public abstract bool TableExits(string TableName);
         protected abstract string GetSQLTypeAsString(Type dataType);

@@ -124,6 +124,11 @@ namespace DatabaseInterface.SQLDatabase
       }
     }
 
+    public override DataTable ExecuteQuery(string sql, DataRow row)
+    {
+      return ExecuteQuery(sql, CreateMySqlParameter(sql, row));
+    }
+
     public override IEnumerable<DataRow> GetColumnNames(string tableName)
     {
       string SQL = "SELECT * " +

@@ -178,6 +178,17 @@ namespace DatabaseInterface.SQLDatabase
         throw new Exception("Error executing '" + value.GetType().Name + "'\n" + sql, ex);
       }
     }
+    public DataTable ExecuteQuery(string sql, DataRow row)
+    {
+      try
+      {
+        return _database.ExecuteQuery(sql, row);
+      }
+      catch (Exception ex)
+      {
+        throw new Exception("Error executing \n" + sql, ex);
+      }
+    }
     public IEnumerable<DataRow> GetColumnNames(string columnName)
     {
       try

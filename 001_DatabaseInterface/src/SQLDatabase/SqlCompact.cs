@@ -82,6 +82,14 @@ namespace DatabaseInterface.SQLDatabase
       }
     }
 
+    /// <summary>
+    /// A query whose @names are bound from the row's columns, as ExecuteSQL binds them.
+    /// </summary>
+    public override DataTable ExecuteQuery(string sql, DataRow row)
+    {
+      return ExecuteQuery(sql, row.Table.Columns.Cast<DataColumn>().Where(x => Names(sql, x.ColumnName)).Select(x => new SqlCeParameter("@" + x.ColumnName, row[x])).ToArray());
+    }
+
     private static bool Names(string sql, string name)
     {
       return sql.ToUpper().Contains("@" + name.ToUpper());

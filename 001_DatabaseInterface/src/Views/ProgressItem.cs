@@ -73,7 +73,7 @@ namespace DatabaseInterface.Views
             string sql = "";
             row.Table.TableName = Name;
 
-            if (DB.ExecuteSQL("SELECT * FROM " + Name + string.Format("\r\n WHERE ID = {0}", row["ID"])).Rows.Count == 0)
+            if (DB.ExecuteQuery("SELECT * FROM " + Name + "\r\n WHERE ID = @ID", row).Rows.Count == 0)
             {
                 sql = DB.InsertSql(row, "ID") ;
                 DB.ExecuteSQL(sql, row);
