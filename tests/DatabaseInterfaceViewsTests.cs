@@ -93,6 +93,19 @@ namespace Tests
         }
 
         /// <summary>
+        /// Once the set-up dialog is confirmed, the settings database's link is its
+        /// DefaultLoginModel; the page layouts still read that database as a table model.
+        /// </summary>
+        [Fact]
+        public void DefaultDatabaseIsATableModelAfterTheSetUp()
+        {
+            var settings = TestDatabase.SqlCompact();
+            new SQLContext(settings).CreateDatabase();
+            DatabaseLinks.Content[DatabaseLinks.Content.DefaultDatabase] = new DefaultLoginModel(settings);
+            Assert.NotNull(DatabaseLinks.Content.GetDefaultDatabase());
+        }
+
+        /// <summary>
         /// The backup copy of one table. DataTableName.Table, which the copy's constructor reads,
         /// shows a MessageBox on error and so cannot load under Mono: the source rows are read as it
         /// reads them ("SELECT * FROM" the table) and handed to the item, whose own code copies them.

@@ -640,7 +640,8 @@ namespace DatabaseInterface
             {
                 _databaseLinks.Add(key, new DataTableModel(login));
             }
-            return _databaseLinks[key] as DataTableModel;
+            // The set-up dialog links the settings database's DefaultLoginModel under the same key.
+            return _databaseLinks[key] as DataTableModel ?? new DataTableModel(login);
         }
 
         public DataTableModel GetDefaultDatabase() => this.GetDatabase(Database);
