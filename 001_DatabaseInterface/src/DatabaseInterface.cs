@@ -599,15 +599,13 @@ namespace DatabaseInterface
             loginView.Owner = Application.Current.MainWindow;
             if (loginView.ShowDialog() == true)
             {
-                // On a repeat the link is replaced by a plain DataTableModel, so the cast to
-                // DefaultLoginModel below returns null.
                 if (!_databaseLinks.ContainsKey(key))
                 {
                     _databaseLinks.Add(key, loginView.DataModel.DefaultModel);
                 }
                 else
                 {
-                    _databaseLinks[key] = new DataTableModel(login);
+                    _databaseLinks[key] = loginView.DataModel.DefaultModel;
                 }
                 return _databaseLinks[key] as DefaultLoginModel;
             }
