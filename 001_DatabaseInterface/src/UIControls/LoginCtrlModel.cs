@@ -83,10 +83,11 @@ namespace DatabaseInterface.UIControls
         private void SelectDatabaseCommandExecute(object parameter)
         {
             // Starts the file dialog at the current file; whatever path it returns is split back
-            // into folder and name.
-            string fileName = Path.Combine(DatabasePath, DatabaseName);
+            // into folder and name; with no file chosen yet there is nothing to split.
+            string fileName = Path.Combine(DatabasePath ?? string.Empty, DatabaseName ?? string.Empty);
 
             fileName = NNDialog.SQLCompactFile(fileName);
+            if (string.IsNullOrEmpty(fileName)) return;
 
             DatabasePath = Path.GetDirectoryName(fileName);
             DatabaseName = Path.GetFileName(fileName);
@@ -221,7 +222,7 @@ namespace DatabaseInterface.UIControls
                             // case or padding does not reassign DataSource. Reassigning would
                             // raise the DataSource handler, which splits the path back into
                             // DatabasePath and DatabaseName and can loop between the two handlers.
-                            if (DataSource.Trim().ToUpper() != fullname.Trim().ToUpper())
+                            if (DataSource?.Trim().ToUpper() != fullname.Trim().ToUpper())
                             {
                                 DataSource = fullname.Trim();
                             }

@@ -88,7 +88,7 @@ namespace DatabaseInterface.Views
             if (login == null) return;
             switch (info)
             {
-                case nameof(Password): login.Password = Password; break;
+                case nameof(Password): login.Password = Password; TestPassword(); break;
                 // Retyping the password only updates PasswordStatus and ApplyData; it is never
                 // stored on the login.
                 case nameof(RetypePassword): TestPassword(); break;
@@ -241,14 +241,13 @@ namespace DatabaseInterface.Views
                 AppCode = ((ApplicationKey)this).AppCode,
                 AppKey = ((ApplicationKey)this).AppKey,
             };
-            // Compares the rebuilt login with the one loaded in UpdateView; DataSource is not part
-            // of this comparison, so a path or name change alone does not mark the login as
-            // changed.
+            // Compares the rebuilt login with the one loaded in UpdateView.
             if (_selectedLogin.DatabaseType == login.DatabaseType
             && _selectedLogin.Location== login.Location
             && _selectedLogin.IsSelected== login.IsSelected
             && _selectedLogin.IP== login.IP
             && _selectedLogin.Port== login.Port
+            && _selectedLogin.DataSource== login.DataSource
             && _selectedLogin.UserName== login.UserName
             && _selectedLogin.Password== login.Password
             && _selectedLogin.AppCode== login.AppCode
