@@ -174,8 +174,7 @@ namespace DatabaseInterface.SQLDatabase
       }
       catch (Exception ex)
       {
-        // A null value makes GetType throw inside the catch, replacing the original error.
-        throw new Exception("Error executing '" + value.GetType().Name + "'\n" + sql, ex);
+        throw new Exception("Error executing '" + value?.GetType().Name + "'\n" + sql, ex);
       }
     }
     public DataTable ExecuteQuery(string sql, DataRow row)
@@ -243,8 +242,7 @@ namespace DatabaseInterface.SQLDatabase
       }
       catch (Exception ex)
       {
-        // The key array is formatted with its type name, not its contents.
-        throw new Exception($"Error updating Table {table} with key{primaryKey}", ex);
+        throw new Exception($"Error updating Table {table} with key{string.Join(", ", primaryKey)}", ex);
       }
     }
     public string UPDATESql(DataRow row, string primaryKey)

@@ -72,10 +72,12 @@ namespace DatabaseInterface.Views
         {
             if (ToItem == null) return;
 
+            var copies = new System.Collections.Generic.List<Task>();
             foreach (var progress in ProgressList)
             {
-                progress.StartAsync();
+                copies.Add(progress.StartAsync());
             }
+            Task.WaitAll(copies.ToArray());
 
             ToItem.UpdateView();
         }

@@ -33,7 +33,7 @@ namespace DatabaseInterface.Views
             DB.ExecuteSQL(sql);
         }
 
-        public async void StartAsync()
+        public async Task StartAsync()
         {
             await Task.Run(() =>
             {
