@@ -38,6 +38,25 @@ namespace Tests
         public Cars(IDatabaseContext db, string table) : base(table, db)
         {
         }
+
+        public void ClearRows() => Clear();
+    }
+
+    /// <summary>A row type whose key is declared last.</summary>
+    public class Part : IDataRow
+    {
+        [DisplayName("Name")]
+        public string Name { get; set; } = string.Empty;
+        [Description("PRIMARY KEY")]
+        public int ID { get; set; } = -1;
+    }
+
+    public class Tagged : IDataRow
+    {
+        [Description("PRIMARY KEY")]
+        public int ID { get; set; } = -1;
+        [DisplayName("Tag")]
+        public Guid Tag { get; set; }
     }
 
     public class ListedRow
@@ -86,6 +105,82 @@ namespace Tests
 
             model.DeleteTable();
             Assert.False(context.TableExits(table));
+        }
+
+        [Theory]
+        [InlineData(DatabaseTypeEnum.SQLCompact)]
+        [InlineData(DatabaseTypeEnum.MySQL)]
+        public void ModelWithItsKeyDeclaredLastInsertsAndUpdates(DatabaseTypeEnum type)
+        {
+            var model = new Cars<Part>(TestDatabase.Context(type), TestDatabase.NewTableName("Parts"));
+            int id = model.SetItem(new Part { Name = "Brake pad" });
+            model.SetItem(new Part { ID = id, Name = "Brake disc" });
+            Assert.Equal("Brake disc", model.GetItem(id).Name);
+            model.DeleteTable();
+        }
+
+        /// <summary>
+        /// A table's own rows (DataTableModel): the key column last, and a column "D" whose name
+        /// lies inside "ID", which an update changes.
+        /// </summary>
+        [Theory]
+        [InlineData(DatabaseTypeEnum.SQLCompact)]
+        [InlineData(DatabaseTypeEnum.MySQL)]
+        public void TableRowWithItsKeyLastIsInsertedAndUpdated(DatabaseTypeEnum type)
+        {
+            var model = new DataTableModel(type == DatabaseTypeEnum.MySQL ? TestDatabase.MySql() : TestDatabase.SqlCompact());
+            if (type == DatabaseTypeEnum.SQLCompact) model.DB.CreateDatabase();
+            var rows = new System.Data.DataTable(TestDatabase.NewTableName("Parts"));
+            rows.Columns.Add("D", typeof(int));
+            rows.Columns.Add("Name", typeof(string));
+            rows.Columns.Add("ID", typeof(int));
+            model.DB.ExecuteSQL(model.DB.CreateTableScript(rows, "ID"));
+            var row = rows.Rows.Add(4, "Brake pad", 0);
+            model.SetItem(row);
+            row["D"] = 5;
+            row["Name"] = "Brake disc";
+            model.SetItem(row);
+            var stored = model.GetTable(rows.TableName).Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal(new object[] { 5, "Brake disc" }, new[] { stored["D"], stored["Name"] });
+            model.DB.DeleteTable(rows.TableName);
+        }
+
+        [Fact]
+        public void MySqlModelStoresAGuid()
+        {
+            var model = new Cars<Tagged>(new SQLContext(TestDatabase.MySql()), TestDatabase.NewTableName("Tagged"));
+            var tag = Guid.NewGuid();
+            int id = model.SetItem(new Tagged { Tag = tag });
+            Assert.Equal(tag, model.GetItem(id).Tag);
+            model.DeleteTable();
+        }
+
+        [Fact]
+        public void ClearDeletesEveryRow()
+        {
+            var model = new Cars<Car>(TestDatabase.NewSqlCompact(), "Cars");
+            model.SetItem(new Car { RegNumber = "AB12 CDE" });
+            model.SetItem(new Car { RegNumber = "XY99 ZZZ" });
+            model.ClearRows();
+            Assert.Empty(model.GetItems());
+        }
+
+        /// <summary>A row another model (another writer) added is updated through this one.</summary>
+        [Fact]
+        public void UpdateOfARowLoadedElsewhereIsKept()
+        {
+            var context = TestDatabase.NewSqlCompact();
+            var model = new Cars<Car>(context, "Cars");
+            var other = new Cars<Car>(context, "Cars");
+            int id = model.SetItem(new Car { RegNumber = "AB12 CDE" });
+            other.SetItem(new Car { ID = id, RegNumber = "XY99 ZZZ" });
+            Assert.Equal("XY99 ZZZ", other.Data.Single().RegNumber);
+        }
+
+        [Fact]
+        public void ModelOnAMissingFileThrows()
+        {
+            Assert.ThrowsAny<Exception>(() => new Cars<Car>(new SQLContext(TestDatabase.SqlCompact()), "Cars"));
         }
 
         [Fact]

@@ -93,6 +93,19 @@ namespace Tests
         }
 
         /// <summary>
+        /// Once the set-up dialog is confirmed, the settings database's link is its
+        /// DefaultLoginModel; the page layouts still read that database as a table model.
+        /// </summary>
+        [Fact]
+        public void DefaultDatabaseIsATableModelAfterTheSetUp()
+        {
+            var settings = TestDatabase.SqlCompact();
+            new SQLContext(settings).CreateDatabase();
+            DatabaseLinks.Content[DatabaseLinks.Content.DefaultDatabase] = new DefaultLoginModel(settings);
+            Assert.NotNull(DatabaseLinks.Content.GetDefaultDatabase());
+        }
+
+        /// <summary>
         /// The backup copy of one table. DataTableName.Table, which the copy's constructor reads,
         /// shows a MessageBox on error and so cannot load under Mono: the source rows are read as it
         /// reads them ("SELECT * FROM" the table) and handed to the item, whose own code copies them.
@@ -127,6 +140,20 @@ namespace Tests
             Assert.Equal(new System.DateTime(2020, 5, 6), rows[1]["Done"]);
             Assert.True(item.IsDone);
             Assert.Equal("Jobs", destination.SelectedTable.TableName);
+        }
+
+        [Fact]
+        public void ProgressItemCopiesATableWithTextKeys()
+        {
+            var source = TestDatabase.NewSqlCompact();
+            source.ExecuteSQL("CREATE TABLE Parts ([ID] nvarchar(10) PRIMARY KEY, [Name] nvarchar(50))");
+            source.ExecuteSQL("INSERT INTO Parts (ID, Name) VALUES (@ID, @Name)", new { ID = "BP-1", Name = "Brake pad" });
+            var target = TestDatabase.SqlCompact();
+            new SQLContext(target).CreateDatabase();
+
+            Copy("Parts", source, new DatabaseCtrlModel(target));
+
+            Assert.Equal(new object[] { "Brake pad" }, new SQLContext(target).ExecuteSQL("SELECT Name FROM Parts").Rows.Cast<System.Data.DataRow>().Select(x => x[0]));
         }
 
         /// <summary>

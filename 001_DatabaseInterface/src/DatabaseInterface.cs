@@ -200,8 +200,8 @@ namespace DatabaseInterface
             // model's TableName for later GetTable calls.
             TableName = row.Table.TableName;
             var sql = "";
-            var table = DB.ExecuteSQL("SELECT * FROM " + TableName +
-                           $"\r\n WHERE ID = {row["ID"]}");
+            var table = DB.ExecuteQuery("SELECT * FROM " + TableName +
+                           "\r\n WHERE ID = @ID", row);
             // No row with this ID means insert, otherwise update; a new row's ID is overwritten
             // with the stored one, so the caller's row keeps the database key.
             if (table.Rows.Count == 0)
@@ -334,8 +334,8 @@ namespace DatabaseInterface
         {
             var sql = "";
             row.Table.TableName = TableName;
-            var table = DB.ExecuteSQL("SELECT * FROM " + TableName +
-                           $"\r\n WHERE ID = {row["ID"]}");
+            var table = DB.ExecuteQuery("SELECT * FROM " + TableName +
+                           "\r\n WHERE ID = @ID", row);
             if (table.Rows.Count == 0)
             {
                 sql = DB.InsertSql(row, "ID");
@@ -599,15 +599,13 @@ namespace DatabaseInterface
             loginView.Owner = Application.Current.MainWindow;
             if (loginView.ShowDialog() == true)
             {
-                // On a repeat the link is replaced by a plain DataTableModel, so the cast to
-                // DefaultLoginModel below returns null.
                 if (!_databaseLinks.ContainsKey(key))
                 {
                     _databaseLinks.Add(key, loginView.DataModel.DefaultModel);
                 }
                 else
                 {
-                    _databaseLinks[key] = new DataTableModel(login);
+                    _databaseLinks[key] = loginView.DataModel.DefaultModel;
                 }
                 return _databaseLinks[key] as DefaultLoginModel;
             }
@@ -640,7 +638,8 @@ namespace DatabaseInterface
             {
                 _databaseLinks.Add(key, new DataTableModel(login));
             }
-            return _databaseLinks[key] as DataTableModel;
+            // The set-up dialog links the settings database's DefaultLoginModel under the same key.
+            return _databaseLinks[key] as DataTableModel ?? new DataTableModel(login);
         }
 
         public DataTableModel GetDefaultDatabase() => this.GetDatabase(Database);
@@ -681,22 +680,26 @@ namespace DatabaseInterface
             try
             {
                 // The cast yields null for contexts that are not SQLContext; the null DB then
-                // throws in CreateTable and the empty catch below hides it, so no rows load.
+                // throws in CreateTable, and the catch below passes that on.
                 DB = db as SQLContext;
                 if (CreateTable())
                 {
                     GetAsyncData();
                 }
             }
-            catch (SqlCeInvalidDatabaseFormatException ex)
+            catch (Exception ex) when (ex.InnerException is SqlCeInvalidDatabaseFormatException)
             {
-                // When the database file is in an older SQL Compact format, the context is
-                // replaced by the upgraded one; rows are not loaded in this path.
-                DB = SqlCompactDatabase.UpgradeDatabase(DB as SQLContext, ex.Message);
+                // When the database file is in an older SQL Compact format (SQLContext wraps the
+                // error), the context is replaced by the upgraded one and the rows are loaded.
+                DB = SqlCompactDatabase.UpgradeDatabase(DB as SQLContext, ex.InnerException.Message);
+                if (CreateTable())
+                {
+                    GetAsyncData();
+                }
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
@@ -718,7 +721,7 @@ namespace DatabaseInterface
 
         protected virtual void Clear()
         {
-            foreach (var item in GetItems())
+            foreach (var item in GetItems().ToList())
             {
                 DeleteItem(item.ID);
             }
@@ -841,11 +844,10 @@ namespace DatabaseInterface
             {
                 sql = DB.UPDATESql<TType>(TableName, "ID");
                 DB.ExecuteSQL(sql, value);
-                // Assumes the row was loaded into _data; if it is absent, IndexOf returns -1 and
-                // the indexer throws, although the database update has already run.
+                // A row not loaded into _data (added by another writer) is added to it.
                 var old = _data.FirstOrDefault(x => x.ID == value.ID);
                 int index = _data.IndexOf(old);
-                _data[index] = value;
+                if (index < 0) _data.Add(value); else _data[index] = value;
             }
             // Short pause after every save before the ID is returned.
             System.Threading.Thread.Sleep(10);
