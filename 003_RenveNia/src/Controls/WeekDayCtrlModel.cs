@@ -16,7 +16,7 @@ namespace RenveNia.Controls
     /// </summary>
     public class WeekDayCtrlModel : ViewModel
     {
-        private Canvas _canvas;
+        private Canvas _canvas = new Canvas();
         private Ellipse _timeLinecircle;
         private Border _timeLineborder;
         private const double HourHeight = 60;
@@ -30,7 +30,6 @@ namespace RenveNia.Controls
 
         public WeekDayCtrlModel(DateTime date) : this()
         {
-            _canvas = new Canvas();
             SetDate(date);
         }
 
@@ -162,8 +161,9 @@ namespace RenveNia.Controls
         private void AddBooking(Border border)
         {
             // The Tag holds the row index, and adding one matches the row label: row 8 gives 09:00
-            // on the selected day.
-            var hour = (int)border.Tag + 1;
+            // on the selected day. The last row (24) would be the next day's midnight, so it gives
+            // 23:00.
+            var hour = Math.Min((int)border.Tag + 1, 23);
             var timsSpan = new TimeSpan(hour, 0, 0);
             PropertyCollection.FireSelectionChanged(new CalenderTime(this) { Date = SelectedDate.Date + timsSpan });
             DispatchService.DoEvents();
@@ -304,8 +304,8 @@ namespace RenveNia.Controls
             _timeLinecircle.Width = height + 10;
             _timeLinecircle.Fill = background;
 
-            // Uses the same hour-minus-one row mapping as the labels.
-            var hour = date.Hour - 1;
+            // Uses the same hour-minus-one row mapping as the labels, with hour 0 in the first row.
+            var hour = Math.Max(date.Hour - 1, 0);
             var location = GetTimeLocation(hour, date);
             Canvas.SetLeft(_timeLineborder, left);
             Canvas.SetTop(_timeLineborder, location);
