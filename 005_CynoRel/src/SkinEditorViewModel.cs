@@ -57,6 +57,8 @@ namespace CynoRel
 
             AddSkinCommand.RaiseCanExecute();
 
+            AddImageCommand.RaiseCanExecute();
+
             RemoveSkinCommand.RaiseCanExecute();
 
             RunCommand.RaiseCanExecute();
@@ -315,9 +317,12 @@ namespace CynoRel
         
         public Command AddImageCommand { get; set; }
 
+        /// <summary>
+        /// An image is added to the selected skin, so one must be selected.
+        /// </summary>
         public bool AddImageCommandCanExecute(object parameter)
         {
-            return true;
+            return PageLayoutItem != null;
         }
 
         /// <summary>

@@ -58,8 +58,8 @@ namespace CynoRel.Editor
         }
 
         /// <summary>
-        /// The placeholder root has SkinLayout and Control left null, so calling HasChanged,
-        /// UpdateSkinLayout or Name on it before Create fails with a null reference.
+        /// The placeholder root has SkinLayout and Control left null, so calling UpdateSkinLayout
+        /// or Name on it before Create fails with a null reference; HasChanged is false.
         /// </summary>
         public static ScriptCollection Instance { get; } = new ScriptCollection();
 
@@ -70,7 +70,7 @@ namespace CynoRel.Editor
     {
         /// <summary>
         /// Placeholder root with one empty child row. That child has no parent, so asking it for
-        /// HasChanged, Control or Name throws.
+        /// Control or Name throws; its HasChanged is false.
         /// </summary>
         public ScriptTreeRootNode()
         {
@@ -197,7 +197,7 @@ namespace CynoRel.Editor
             {
                 // A layout counts as edited only while the scripts compile without error, so a
                 // broken edit is never written back. The item list is not compared.
-                return string.IsNullOrEmpty(Error) && _parent.SkinLayout != null &&
+                return _parent != null && string.IsNullOrEmpty(Error) && _parent.SkinLayout != null &&
                     (_parent.SkinLayout.ClassName != Control.Model.ClassName || _parent.SkinLayout.WPFScript != Control.WPFScript ||
                     _parent.SkinLayout.CSharpScript != Control.CScript);
             }

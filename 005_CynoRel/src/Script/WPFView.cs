@@ -93,12 +93,12 @@ namespace CynoRel.Script
         }
 
         /// <summary>
-        /// ASCII encoding: characters outside ASCII become '?'. Null or empty gives an empty array,
-        /// which makes XamlReader throw.
+        /// UTF-8 encoding, the markup's default, so every character is kept. Null or empty gives an
+        /// empty array, which makes XamlReader throw.
         /// </summary>
         private byte[] GetBytes(string txt)
         {
-            ASCIIEncoding encoding = new ASCIIEncoding();
+            UTF8Encoding encoding = new UTF8Encoding();
 
             if (!string.IsNullOrEmpty(txt))
                 return encoding.GetBytes(txt);
