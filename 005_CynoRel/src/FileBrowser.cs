@@ -21,7 +21,7 @@ namespace CynoRel
 					openFileDialog.FileName = Path.GetFileName(fullPath);
 				}
 
-				openFileDialog.Filter = "bmp files (*.bmp)|*.png|All files (*.*)|*.*";
+				openFileDialog.Filter = "bmp files (*.bmp)|*.bmp|All files (*.*)|*.*";
 				openFileDialog.FilterIndex = 1;
 				openFileDialog.RestoreDirectory = true;
 				// The selected file need not exist, only its folder; callers reading the file must

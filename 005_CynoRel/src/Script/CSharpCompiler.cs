@@ -115,8 +115,8 @@ namespace CynoRel.Script
 
             System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
 
-            parameters.ReferencedAssemblies.Add("NNPrinter.dll");
-            parameters.ReferencedAssemblies.Add("TallaRio.dll");
+            parameters.ReferencedAssemblies.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NNPrinter.dll"));
+            parameters.ReferencedAssemblies.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TallaRio.dll"));
             parameters.ReferencedAssemblies.Add("Microsoft.CSharp.dll");
             parameters.ReferencedAssemblies.Add("mscorlib.dll");
             parameters.ReferencedAssemblies.Add("System.dll");
@@ -124,7 +124,7 @@ namespace CynoRel.Script
             parameters.ReferencedAssemblies.Add("System.Xaml.dll");
             parameters.ReferencedAssemblies.Add("System.Xml.dll");
 
-            parameters.ReferencedAssemblies.Add("DatabaseInterface.dll");
+            parameters.ReferencedAssemblies.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DatabaseInterface.dll"));
 
             parameters.ReferencedAssemblies.Add(@"WPF\PresentationFramework.dll");
             parameters.ReferencedAssemblies.Add(@"WPF\WindowsBase.dll");
@@ -143,7 +143,7 @@ namespace CynoRel.Script
 
                     if (Path.GetExtension(fileName) == ".exe" || item.Location.Contains("NNSystem"))
                     {
-                        parameters.ReferencedAssemblies.Add(fileName);
+                        parameters.ReferencedAssemblies.Add(item.Location);
                     }
                 }
             }

@@ -62,7 +62,7 @@ namespace CynoRel.Script
             }
             catch (Exception ex)
             {
-                Error = ex.Message + "\n " + Error;
+                Error = ex.Message;
             }
 
             return null;
