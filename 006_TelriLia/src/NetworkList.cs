@@ -64,10 +64,14 @@ namespace TelriLia
             // The timer is stopped so a tick cannot rebuild the list while it is being cleared and
             // refilled. It is restarted after the change event.
             _dispatcherTimer.Stop();
-            Clear();
-            _driveStatus.ClearList();
-            // Null entries are never copied into this list, here or in CheckNetworkStatus.
-            AddRange(_driveStatus.Where(x => x != null));
+            // A check still running on a worker thread refills this list under the same lock.
+            lock (_driveStatus)
+            {
+                Clear();
+                _driveStatus.ClearList();
+                // Null entries are never copied into this list, here or in CheckNetworkStatus.
+                AddRange(_driveStatus.Where(x => x != null));
+            }
             ChangeStatus?.Invoke(this, new NetworkArg(true));
             _dispatcherTimer.Start();
         }
@@ -93,9 +97,12 @@ namespace TelriLia
                     // is reported as unchanged.
                     if (query.Count() != Count)
                     {
-                        // Save the new list
-                        Clear();
-                        AddRange(query);
+                        // Save the new list, under the lock ClearList takes
+                        lock (_driveStatus)
+                        {
+                            Clear();
+                            AddRange(query);
+                        }
                         
                         // Notify that the list has changed
                         ChangeStatus?.Invoke(this, new NetworkArg(true));

@@ -69,23 +69,25 @@ namespace TelriLia
         {
             // Reading and the message callback run on a worker thread. The closed callback runs
             // after the loop ends.
-            await Task.Factory.StartNew(() =>
+            var read = Task.Factory.StartNew(() =>
             {
                 IsConnected = true;
+                // Stop may clear Handler from another thread, so the loop keeps its own reference.
+                var handler = Handler;
                 var message = string.Empty;
                 // The loop ends when Stop clears IsConnected or the socket no longer reports
                 // connected.
-                while (IsConnected && Handler.IsConnected().Result)
+                while (IsConnected && handler.IsConnected().Result)
                 {
-                    if (Handler.Available >= 1)
+                    if (handler.Available >= 1)
                     {
                         // The buffer is one byte larger than Available. Only the b bytes actually
                         // received are decoded, e.g. 10 available gives an 11-byte buffer.
-                        var bytes = new byte[Handler.Available + 1];
-                        var b = Handler.Receive(bytes);
+                        var bytes = new byte[handler.Available + 1];
+                        var b = handler.Receive(bytes);
                         // ASCII decoding turns any byte above 127 into '?'.
                         message += Encoding.ASCII.GetString(bytes, 0, b);
-                        Handler.DoEvents();
+                        handler.DoEvents();
                     }
                     else
                     {
@@ -99,6 +101,16 @@ namespace TelriLia
                     }
                 }
             });
+
+            // A Stop from another thread may shut the socket during a pass of the loop; that ends
+            // the read like a closed connection.
+            try
+            {
+                await read;
+            }
+            catch (Exception e) when (e is ObjectDisposedException || e is SocketException)
+            {
+            }
 
             // Notify that the Client Connection has been removed
             _socketClosed.Invoke(this);
