@@ -297,16 +297,21 @@ namespace QuaraRex.Document
             InvoiceNumber = invoice.InvoiceNumber;
             InvoiceDateTime = invoice.InvoiceDateTime;
             PaymentMethod = invoice.PaymentMethod;
+            // The stored method ticks its flag and names itself in the payment method field.
+            InvoicePaidByCash = PaymentMethod == PaymentMethodEnum.Cash;
+            InvoicePaidByCard = PaymentMethod == PaymentMethodEnum.Card;
+            InvoicePaidByCheque = PaymentMethod == PaymentMethodEnum.Cheque;
+            PaymentMethodString = PaymentMethod == PaymentMethodEnum.None ? null : PaymentMethod.ToString();
             InvoicePaid = invoice.InvoicePaid;
             WorkDateTime = invoice.WorkDateTime;
-            WorkNumber = work.WorkNumber;
+            WorkNumber = invoice.WorkNumber;
             Advice = invoice.Advice;
 
             // From here on, every assignment is also written into the invoice. As a result,
             // current customer and vehicle details replace the values stored on the invoice.
             _invoice = invoice;
 
-            var customer = _customerDetails.FirstOrDefault(x => x.CustomerRef == work.CustomerRef);
+            var customer = _customerDetails.FirstOrDefault(x => work != null && x.CustomerRef == work.CustomerRef);
 
             CustomerID = (customer == null        ? invoice.CustomerID    : customer.ID);
             ContactName = (customer == null       ? invoice.ContactName   : customer.ContactName);
@@ -316,7 +321,7 @@ namespace QuaraRex.Document
             WorkPhone = (customer == null         ? invoice.WorkPhone     : customer.WorkPhone);
             Mobile = (customer == null            ? invoice.Mobile        : customer.Mobile);
 
-            var vehicle = _vehicleDetails.FirstOrDefault(x => x.VehicleRef == work.VehicleRef);
+            var vehicle = _vehicleDetails.FirstOrDefault(x => work != null && x.VehicleRef == work.VehicleRef);
 
             VehicleID = (vehicle == null        ? invoice.VehicleID     : vehicle.ID);
             CarMake = (vehicle == null          ? invoice.CarMake       : vehicle.CarMake);

@@ -201,12 +201,13 @@ namespace QuaraRex.Document
 
 
         /// <summary>
-        /// Only the stored method's flag is set to true here. The other method flags keep the
-        /// values they already had.
+        /// Only the stored method's flag is set to true here. The other method flags are cleared,
+        /// so none stays ticked from an invoice loaded before.
         /// </summary>
         public override void UpdateView()
         {
             InvoicePaid = _documentStatus.InvoicePaid;
+            InvoicePaidByCash = InvoicePaidByCard = InvoicePaidByCheque = false;
             switch (_documentStatus.PaymentMethod)
             {
                 case PaymentMethodEnum.Cash:
