@@ -93,6 +93,8 @@ namespace Tests
             Assert.Equal(new[] { "P1", "P2" }, groups[0].Items.Select(x => x.PartNumber));
             Assert.Same(groups[0], shown);
             groups[1].IsSelected = true;
+            // The tree deselects the old node after selecting the new one.
+            groups[0].IsSelected = false;
             Assert.Same(groups[1], shown);
         }
 

@@ -50,8 +50,9 @@ namespace QuaraRex.StockViews
             set
             {
                 SetValue(value);
-                // Selecting or deselecting a node pushes its items into the owning view.
-                _updateView?.Invoke(this);
+                // Selecting a node pushes its items into the owning view; deselecting one pushes
+                // nothing.
+                if (value) _updateView?.Invoke(this);
             }
         }
 
@@ -94,6 +95,8 @@ namespace QuaraRex.StockViews
 
         public void UpdateView(StockItem value)
         {
+            // A group change replaces the lists, so the bound selection passes null.
+            if (value == null) return;
             GroupName = value.GroupName;
             // Supplier name is looked up on every selection, falling back to the raw supplier ID.
             Supplier = DatabaseFactory.Model<SupplierDetails>().Data.FirstOrDefault(x => x.ID == value.SupplierID)
