@@ -184,7 +184,7 @@ namespace QuaraRex.SupplierViews
         public Command RemoveCommand { get; set; }
         public bool RemoveCommandCanExecute(object parameter)
         {
-            return !_hasStockItem;
+            return SelectedSupplier != null && !_hasStockItem;
         }
         void RemoveCommandExecute(object parameter)
         {
