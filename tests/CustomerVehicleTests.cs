@@ -169,5 +169,14 @@ namespace Tests
             vehicles.SetItem(new VehicleDetail { VehicleRef = "X" });
             Assert.Equal(new[] { "CREF0003", "VREF0003" }, new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef() });
         }
+
+        [Fact]
+        public void CustomerReferencePastFourDigitsFollowsTheLargest()
+        {
+            var customers = new CustomerDetails(TestDatabase.NewSqlCompact());
+            customers.SetItem(new CustomerDetail { CustomerRef = "CREF10000" });
+            customers.SetItem(new CustomerDetail { CustomerRef = "CREF9999" });
+            Assert.Equal("CREF10001", customers.NewCustomerRef());
+        }
     }
 }

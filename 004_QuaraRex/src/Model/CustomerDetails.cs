@@ -52,9 +52,9 @@ namespace QuaraRex.Model
         /// </summary>
         public int CustomerRefID()
         {
-            // Ordering is by string, so "CREF10000" sorts before "CREF9999" once refs exceed four
-            // digits.
-            var lastRef = this._data.OrderBy(x => x.CustomerRef).LastOrDefault()?.CustomerRef;
+            // Ordered by the number after "CREF", so "CREF10000" comes after "CREF9999"; a reference
+            // without a number comes last (and falls back below), a missing one first.
+            var lastRef = this._data.OrderBy(x => x.CustomerRef == null ? -1 : int.TryParse(x.CustomerRef.Replace("CREF", ""), out var n) ? n : int.MaxValue).LastOrDefault()?.CustomerRef;
             if (lastRef == null)
             {
                 // With no rows this yields "CREF0000", so the result is 1.
