@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DatabaseInterface;
 using QuaraRex.Model;
+using QuaraRex.ViewModels;
 using QuaraRex.Views.Custormer.Control;
 using QuaraRex.Views.Vehicle.Control;
 using Xunit;
@@ -150,6 +151,26 @@ namespace Tests
 
             var found = vehicles.GetCustomerVehicle(customer);
             Assert.Equal(new[] { "R1", "R2" }, found.Select(x => x.RegNumber.Substring(0, 2)).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void DuplicateGroupsListEachNameOnceAndShowAllItsGroups()
+        {
+            TestDatabase.Garage();
+            string unnumbered = "Nonum " + Unique(), twice = "Twice " + Unique();
+            foreach (var customer in new[]
+            {
+                new CustomerDetail { ContactName = unnumbered }, new CustomerDetail { ContactName = unnumbered },
+                new CustomerDetail { ContactName = twice, Telephone = "0111" }, new CustomerDetail { ContactName = twice, Telephone = "0111" },
+                new CustomerDetail { ContactName = twice, Mobile = "0777" }, new CustomerDetail { ContactName = twice, Mobile = "0777" }
+            })
+                DatabaseFactory.Model<CustomerDetails>().SetItem(customer);
+
+            var dict = new CustomerDict(null);
+            var keys = dict.Keys;
+            Assert.DoesNotContain(unnumbered, keys);
+            Assert.Single(keys, twice);
+            Assert.Equal(4, dict.GetValue(twice).Length);
         }
 
         [Fact]

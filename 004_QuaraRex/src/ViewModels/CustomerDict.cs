@@ -56,9 +56,9 @@ namespace QuaraRex.ViewModels
                 return null;
             }
 
-            // Matches the first group of two or more whose key contains the given text, since Keys
+            // Gathers every group of two or more whose name part is the given name, since Keys
             // returns only the name part.
-            return this._customerDuplicateDict.Where(x => x.Value.Count > 1 && x.Key.Contains(key)).FirstOrDefault().Value.ToArray();
+            return this._customerDuplicateDict.Where(x => x.Value.Count > 1 && x.Key.Split(',')[0] == key).SelectMany(x => x.Value).ToArray();
         }
 
         public string[] Keys
@@ -68,8 +68,8 @@ namespace QuaraRex.ViewModels
                 // Rebuilt from the database on every read, so keys reflect current data.
                 ResetList();
                 // Only groups holding more than one customer are returned, sorted, and cut down to
-                // their name part.
-                return this._customerDuplicateDict.Where(x => x.Value.Count > 1).OrderBy(x => x.Key).Select(x => { return x.Key; } ).Select(v => { return v.Split(',')[0]; }).ToArray(); 
+                // their name part, each name once.
+                return this._customerDuplicateDict.Where(x => x.Value.Count > 1).OrderBy(x => x.Key).Select(x => { return x.Key; } ).Select(v => { return v.Split(',')[0]; }).Distinct().ToArray(); 
             }
         }
 
@@ -89,8 +89,11 @@ namespace QuaraRex.ViewModels
                 }
             }
 
+            // A second customer of the same name with no telephone or mobile matches no group and
+            // starts none.
             var key = CreateCustomerKey(cust.ContactName, cust.Telephone, cust.Mobile);
-            this._customerDuplicateDict.Add(key, new List<CustomerDetail> { cust });
+            if (!this._customerDuplicateDict.ContainsKey(key))
+                this._customerDuplicateDict.Add(key, new List<CustomerDetail> { cust });
         }
 
         private bool CheckPhoneNumber(string oldPhoneNumber, string newPhoneNumber)
