@@ -140,6 +140,16 @@ namespace Tests
         }
 
         [Fact]
+        public void VehicleListRowKeepsANewRegistrationWhenItsOwnerIsPickedAgain()
+        {
+            var owner = new CustomerDetail { ID = 7, ContactName = "Ann Smith" };
+            var row = new VehicleItem(new[] { owner }, new VehicleDetail { CustomerID = 7, RegNumber = "AB12CDE" }, new WorkDetail[0]);
+            row.RegNumber = "xy12 zzz";
+            row.OwnerDetails = VehicleItem.GetName(owner);
+            Assert.True(row.HasChanged);
+        }
+
+        [Fact]
         public void CustomerVehiclesAreTheVehiclesOfItsReference()
         {
             TestDatabase.Garage();

@@ -52,8 +52,9 @@ namespace QuaraRex.ViewModels
                     if (id > 0)
                     {
                         // HasChanged is worked out before the lookup, so an ID with no matching
-                        // customer still counts as a change and sets the owner to null.
-                        HasChanged = (_customer == null || _customer.ID != id);
+                        // customer still counts as a change and sets the owner to null; the same
+                        // owner keeps an earlier change, such as a new registration.
+                        HasChanged |= (_customer == null || _customer.ID != id);
                         _customer = _customers.FirstOrDefault(c => c.ID == id);
                     }
                 }
