@@ -179,7 +179,7 @@ namespace QuaraRex.Views.ScheduleAppointment
             _appointment = NewBookAppointment;
             if(string.IsNullOrEmpty(_appointment.AppointmentRef))
             {
-                _appointment.AppointmentRef = _appointmentDB.NewAppointmentRef();
+                AppointmentRef = _appointment.AppointmentRef = _appointmentDB.NewAppointmentRef();
             }
             // Saving returns the record ID, which is kept both here and on the baseline so a later
             // save updates the same booking.
