@@ -1,4 +1,5 @@
 using DatabaseInterface;
+using QuaraRex.Document.DefaultPreviewSkin;
 using QuaraRex.Model;
 using QuaraRex.Views.Custormer;
 using QuaraRex.Views.Vehicle;
@@ -163,8 +164,9 @@ namespace QuaraRex.Views.ScheduleAppointment
             get
             {
                 VehicleDetail vehicle = DatabaseFactory.Model<VehicleDetails>().Data.FirstOrDefault(x => x.VehicleRef == VehicleRef);
-                // Job sheet printing needs a skin layout named "JobSheet".
-                var skinEditor = new MVVMControl(DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault(x => x.Name == "JobSheet"));
+                // Job sheet printing uses the skin layout named "JobSheet", else the one the program
+                // ships.
+                var skinEditor = new MVVMControl(DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault(x => x.Name == "JobSheet") ?? JobSheetSkin.Create());
                 skinEditor.Model.GetControl(null);
                 skinEditor.ViewModel.UpdateView(NewBookAppointment);
                 return new DocumentElement[] { new DocumentElement(skinEditor.View) };
