@@ -38,9 +38,9 @@ namespace QuaraRex.Views.Vehicle
             // or null when all are paid or the list is not built yet.
             WorkNumber = _vehicleRepairList?.FirstOrDefault(x => !x.InvoicePaid)?.WorkNumber;
 
-            // Adding a job is allowed only when no unpaid job exists; before the page has loaded
-            // the list is null, so this returns true.
-            return string.IsNullOrEmpty(WorkNumber);
+            // Adding a job is allowed only when no unpaid job exists; before the page has loaded,
+            // or with no vehicle found, the list is null, so this returns false.
+            return _vehicleRepairList != null && string.IsNullOrEmpty(WorkNumber);
         }
 
         void AddRepairDetailsCommandExecute(object param)
