@@ -179,7 +179,7 @@ namespace QuaraRex.Views.VehicleRepair {
 		/// <summary>
 		/// Resets all models and fields before loading, so the same window can be reused for a new
 		/// job; item may be a work number string, a WorkDetail or a BookAppointment, and any other
-		/// type leaves the form blank.
+		/// type, or a work number with no stored job, leaves the form blank.
 		/// </summary>
 		public override void UpdateView<T>( T item ) {
 			this._customerDetails = DatabaseFactory.Model<CustomerDetails>();
@@ -320,6 +320,10 @@ namespace QuaraRex.Views.VehicleRepair {
 		/// stored values are replaced by current master data.
 		/// </summary>
 		private void Show( WorkDetail workItem ) {
+			if( workItem == null ) {
+				return;
+			}
+
 			this.ShowCustomerDetails(workItem.CustomerRef);
 			this.ShowVehicleDetails(workItem.VehicleRef);
 
