@@ -56,7 +56,7 @@ namespace QuaraRex.ViewModels
                     {
                         // Only vehicle entries under this registration that belong to the customer
                         // being removed are moved.
-                        refCust.AddVehicle(this._customerList.VehicleList[v.RegNumber].Where(x => x.CustomerId == customer.ID));
+                        refCust.AddVehicle(this._customerList.VehicleList[v.RegNumber ?? ""].Where(x => x.CustomerId == customer.ID));
                     }
 
                     customer.DeleteCustomer();

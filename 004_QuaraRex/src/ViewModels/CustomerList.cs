@@ -27,11 +27,12 @@ namespace QuaraRex.ViewModels
 
                 foreach (var vd in this.Last().VehicleDetails)
                 {
-                    // Several customers can share one registration, so each key holds a list.
-                    if (!this.VehicleList.ContainsKey(vd.RegNumber))
-                        this.VehicleList.Add(vd.RegNumber, new List<CustomerVehicleItem>());
+                    // Several customers can share one registration, so each key holds a list; a
+                    // vehicle with no registration is listed under "", as its check box shows it.
+                    if (!this.VehicleList.ContainsKey(vd.RegNumber ?? ""))
+                        this.VehicleList.Add(vd.RegNumber ?? "", new List<CustomerVehicleItem>());
 
-                    this.VehicleList[vd.RegNumber].Add(new CustomerVehicleItem(customer, vd));
+                    this.VehicleList[vd.RegNumber ?? ""].Add(new CustomerVehicleItem(customer, vd));
                 }
             }
         }
