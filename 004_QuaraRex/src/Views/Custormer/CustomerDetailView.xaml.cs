@@ -66,8 +66,8 @@ namespace QuaraRex.Views.Custormer
         {
             base.OnIdle(sender, e);
             // Apply is also enabled while a vehicle is selected, even with no customer field
-            // edits.
-            ApplyData = CustomerDataContext.HasChanged() || (VehicleItem != null);
+            // edits; before the window has loaded there are no fields.
+            ApplyData = (CustomerDataContext?.HasChanged() ?? false) || (VehicleItem != null);
         }
 
         public override void CloseExecute(object parameter)
