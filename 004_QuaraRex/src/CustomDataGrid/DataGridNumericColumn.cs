@@ -229,8 +229,8 @@ namespace QuaraRex.CustomDataGrid
             if (!string.IsNullOrEmpty(txt) && !item.Items.Contains(txt))
                 DataSource.Add(txt);
 
-            this.block.Text = txt;
-            editingElement = this.block;
+            // Committed on the edited combo box; block is the text block made last, maybe for
+            // another row, and this cell's own is made again from its binding when the edit ends.
             return base.CommitCellEdit(editingElement);
         }
 
