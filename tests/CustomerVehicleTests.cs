@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DatabaseInterface;
 using QuaraRex.Model;
+using QuaraRex.ViewModels;
 using QuaraRex.Views.Custormer.Control;
 using QuaraRex.Views.Vehicle.Control;
 using Xunit;
@@ -139,6 +140,16 @@ namespace Tests
         }
 
         [Fact]
+        public void VehicleListRowKeepsANewRegistrationWhenItsOwnerIsPickedAgain()
+        {
+            var owner = new CustomerDetail { ID = 7, ContactName = "Ann Smith" };
+            var row = new VehicleItem(new[] { owner }, new VehicleDetail { CustomerID = 7, RegNumber = "AB12CDE" }, new WorkDetail[0]);
+            row.RegNumber = "xy12 zzz";
+            row.OwnerDetails = VehicleItem.GetName(owner);
+            Assert.True(row.HasChanged);
+        }
+
+        [Fact]
         public void CustomerVehiclesAreTheVehiclesOfItsReference()
         {
             TestDatabase.Garage();
@@ -150,6 +161,26 @@ namespace Tests
 
             var found = vehicles.GetCustomerVehicle(customer);
             Assert.Equal(new[] { "R1", "R2" }, found.Select(x => x.RegNumber.Substring(0, 2)).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void DuplicateGroupsListEachNameOnceAndShowAllItsGroups()
+        {
+            TestDatabase.Garage();
+            string unnumbered = "Nonum " + Unique(), twice = "Twice " + Unique();
+            foreach (var customer in new[]
+            {
+                new CustomerDetail { ContactName = unnumbered }, new CustomerDetail { ContactName = unnumbered },
+                new CustomerDetail { ContactName = twice, Telephone = "0111" }, new CustomerDetail { ContactName = twice, Telephone = "0111" },
+                new CustomerDetail { ContactName = twice, Mobile = "0777" }, new CustomerDetail { ContactName = twice, Mobile = "0777" }
+            })
+                DatabaseFactory.Model<CustomerDetails>().SetItem(customer);
+
+            var dict = new CustomerDict(null);
+            var keys = dict.Keys;
+            Assert.DoesNotContain(unnumbered, keys);
+            Assert.Single(keys, twice);
+            Assert.Equal(4, dict.GetValue(twice).Length);
         }
 
         [Fact]
@@ -168,6 +199,15 @@ namespace Tests
             customers.SetItem(new CustomerDetail { CustomerRef = "X" });
             vehicles.SetItem(new VehicleDetail { VehicleRef = "X" });
             Assert.Equal(new[] { "CREF0003", "VREF0003" }, new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef() });
+        }
+
+        [Fact]
+        public void CustomerReferencePastFourDigitsFollowsTheLargest()
+        {
+            var customers = new CustomerDetails(TestDatabase.NewSqlCompact());
+            customers.SetItem(new CustomerDetail { CustomerRef = "CREF10000" });
+            customers.SetItem(new CustomerDetail { CustomerRef = "CREF9999" });
+            Assert.Equal("CREF10001", customers.NewCustomerRef());
         }
     }
 }
