@@ -129,12 +129,12 @@ namespace QuaraRex.Views.Custormer
                     {
                         // Each search box is a case-insensitive prefix match, and an empty box
                         // matches everything. The length check comes first so Substring never runs
-                        // past a shorter or null field. For example, a search of "SW1" matches a
-                        // post code of "SW1A 1AA".
+                        // past a shorter or null field. Post codes compare with their spaces dropped,
+                        // so "SW1" and "SW1A1" both match a post code of "SW1A 1AA".
                         CustomerList = new ObservableCollection<CustomerDetail>
                                                         (
                                                         _customerDB.Data.Where(x => 
-                                                            (string.IsNullOrEmpty(SearchPostCode) || ((x.PostCode?.Length ?? 0) >= (SearchPostCode?.Length ?? 0)) && x.PostCode.Substring(0, SearchPostCode.Length).Replace(" ", "").ToUpper() == SearchPostCode.Replace(" ", "").ToUpper()) &&
+                                                            (string.IsNullOrEmpty(SearchPostCode) || ((x.PostCode?.Length ?? 0) >= (SearchPostCode?.Length ?? 0)) && x.PostCode.Replace(" ", "").ToUpper().StartsWith(SearchPostCode.Replace(" ", "").ToUpper())) &&
                                                             (string.IsNullOrEmpty(SearchFirstname) || ((x.FirstName?.Length ?? 0) >= (SearchFirstname?.Length ?? 0)) && x.FirstName.Substring(0, SearchFirstname.Length).ToUpper() == SearchFirstname.ToUpper()) &&
                                                             (string.IsNullOrEmpty(SearchSurename) || ((x.Surname?.Length ?? 0) >= (SearchSurename?.Length ?? 0)) && x.Surname.Substring(0, SearchSurename.Length).ToUpper() == SearchSurename.ToUpper()) &&
                                                             (string.IsNullOrEmpty(SearchMobile) || ((x.Mobile?.Length ?? 0) >= (SearchMobile?.Length ?? 0)) && x.Mobile.Substring(0, SearchMobile.Length).ToUpper() == SearchMobile.ToUpper()))

@@ -302,7 +302,7 @@ namespace QuaraRex.Views.Vehicle
                     {
                         // A vehicle with no CustomerRef is matched to its customer by numeric ID;
                         // otherwise it is matched by CustomerRef.
-                        CustomerItem = _customer.Data.FirstOrDefault(x => (string.IsNullOrEmpty(VehicleItem.CustomerRef) && x.ID == VehicleItem.CustomerID) || x.CustomerRef == VehicleItem.CustomerRef);
+                        CustomerItem = _customer.Data.FirstOrDefault(x => string.IsNullOrEmpty(VehicleItem.CustomerRef) ? x.ID == VehicleItem.CustomerID : x.CustomerRef == VehicleItem.CustomerRef);
 
                         HasWorkDetails = !_workDetail.Data.Any(x => x.VehicleRef == VehicleItem.VehicleRef);
                     }
@@ -350,9 +350,9 @@ namespace QuaraRex.Views.Vehicle
 
                 if (!regTest && x.RegNumber?.Length >= SearchRegnumber?.Length)
                 {
-                    // Spaces are dropped only after taking a prefix as long as the raw search
-                    // text, so "AB1" matches "AB12 CDE".
-                    regTest = x.RegNumber.Substring(0, SearchRegnumber.Length).Replace(" ", "").ToUpper() == SearchRegnumber.Replace(" ", "").ToUpper();
+                    // Both sides drop their spaces before the prefix test, so "AB1" and "AB12CDE"
+                    // both match "AB12 CDE".
+                    regTest = x.RegNumber.Replace(" ", "").ToUpper().StartsWith(SearchRegnumber.Replace(" ", "").ToUpper());
                 }
 
                 if (!carMakeTest && x.CarMake?.Length >= SearchCarMake?.Length)
