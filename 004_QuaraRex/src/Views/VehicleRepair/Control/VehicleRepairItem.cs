@@ -14,9 +14,11 @@ namespace QuaraRex.Views.VehicleRepair.Control
     {
         private WorkDetails _workDetailDB;
         private VehicleDetail _vehicle;
+        private Func<VehicleRepairItem, WorkDetail> _open;
         public VehicleRepairList(VehicleDetail vehicle, Func<VehicleRepairItem, WorkDetail> open)
         {
             _vehicle = vehicle;
+            _open = open;
             _workDetailDB = DatabaseFactory.Model<WorkDetails>();
             Dictionary<string, WorkDetail> data = new Dictionary<string, WorkDetail>();
             WorkDetail[] vehicles = _workDetailDB.Data.Where(x => x.VehicleRef == vehicle.VehicleRef).ToArray();
@@ -51,9 +53,8 @@ namespace QuaraRex.Views.VehicleRepair.Control
             if (edit.ShowDialog() == true)
             {
                 workDetail = _workDetailDB.GetItem(edit.DataModel.WorkNumber);
-                // Items added here get no Open callback, so their open command only refreshes the
-                // view.
-                Add(new VehicleRepairItem(workDetail, _vehicle));
+                // Items added here open their invoice through the same callback as the listed ones.
+                Add(new VehicleRepairItem(workDetail, _vehicle) { Open = _open });
                 return true;
             }
             return false;
