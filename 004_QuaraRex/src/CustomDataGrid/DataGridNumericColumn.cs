@@ -149,14 +149,16 @@ namespace QuaraRex.CustomDataGrid
         }
 
         /// <summary>
-        /// Rejects a character when the text with it appended no longer parses as a double, or when
-        /// it is a space.
+        /// Rejects a character when the text with it typed at the caret (over any selection) can no
+        /// longer become a double, or when it is a space. A trailing "0" lets a number being started
+        /// pass, such as "-" or ".".
         /// </summary>
         private void edit_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            var text = (sender as TextBox).Text + e.Text;
+            var box = sender as TextBox;
+            var text = box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text);
             double val = 0;
-            if (!double.TryParse(text, out val) || e.Text == " ")
+            if (!double.TryParse(text + "0", out val) || e.Text == " ")
                 e.Handled = true;
         }
 
