@@ -176,12 +176,9 @@ namespace QuaraRex.ViewModels
       CarMake = item.CarMake;
       CarModel = item.CarModel;
 
-      // A null registration keeps the current value, because the RegNumber setter would turn null
-      // into an empty string.
-      if (item.RegNumber != null)
-      {
-        RegNumber = item.RegNumber;
-      }
+      // A null registration shows as empty (the setter turns null into an empty string), so the
+      // registration of a vehicle shown before is not kept.
+      RegNumber = item.RegNumber;
 
       VINnumber = item.VINnumber;
       EngineNumber = item.EngineNumber;
