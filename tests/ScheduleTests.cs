@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using DatabaseInterface;
 using QuaraRex.Model;
 using QuaraRex.Views.ScheduleAppointment.Controls;
@@ -76,6 +78,29 @@ namespace Tests
             Assert.Equal(3, rows[0].DQty);
             Assert.Equal(36, rows[0].Total, 6);
             Assert.False(new VehicleInvoiceList(workNumber, null).HasChanged);
+        }
+
+        // Under a comma-decimal culture a line reads back the price and VAT it shows.
+        [Fact]
+        public void InvoiceLinesKeepTheirPriceAndVatUnderACommaDecimalCulture()
+        {
+            TestDatabase.Garage();
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var workNumber = NewWorkNumber();
+                Line(workNumber, 12.5, 0, 2, 20);
+
+                var list = new VehicleInvoiceList(workNumber, null);
+                Assert.False(list.HasChanged);
+                list[0].StrQTY = "3";
+                Assert.Equal(45, list.Total);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

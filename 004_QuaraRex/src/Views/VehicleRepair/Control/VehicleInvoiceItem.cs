@@ -23,8 +23,8 @@ namespace QuaraRex.Views.VehicleRepair.Control
             {
                 PartNumber = searchStockView.DataModel.SelectedStockItem.PartNumber;
                 Description = searchStockView.DataModel.SelectedStockItem.Description;
-                // The price goes in with the current culture's formatting, while the constructor
-                // loads it with invariant "N" formatting.
+                // The price goes in with the current culture's formatting, as the constructor
+                // loads it.
                 UnitPrice = searchStockView.DataModel.SelectedStockItem.UnitRetailPrice.ToString();
                 // A picked part gets a quantity of at least one so its total is not zero.
                 if (QTY < 1)
@@ -54,11 +54,11 @@ namespace QuaraRex.Views.VehicleRepair.Control
             // still show a quantity.
             DQTY = workItem.DQty == 0 ? QTY : workItem.DQty;
             StrQTY = DQTY.ToString();
-            // Invariant "N" formatting adds group separators, so 1234.5 becomes "1,234.50"; that
-            // string is parsed again by UnitPriceDouble.
-            UnitPrice = workItem.UnitPrice.ToString("N", NumberFormatInfo.InvariantInfo);
+            // "N" formatting in the current culture adds group separators, so 1234.5 becomes
+            // "1,234.50" in English; UnitPriceDouble parses it again in the same culture.
+            UnitPrice = workItem.UnitPrice.ToString("N");
             SupplierInvoice = workItem.SupplierInvoice;
-            VAT = workItem.VAT.ToString("N", NumberFormatInfo.InvariantInfo);
+            VAT = workItem.VAT.ToString("N");
             Total = Math.Round(workItem.Total , 2);
             WorkItem = workItem;
 
