@@ -35,7 +35,7 @@ namespace QuaraRex.Document
 
                 var stream = new MemoryStream();
                 encoder.Save(stream);
-                return stream.GetBuffer();
+                return stream.ToArray();
             } 
             // Decodes stored bytes into ImgSource. Null or unreadable data is swallowed and leaves
             // ImgSource unchanged.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 
 namespace QuaraRex.Document.Printer
@@ -12,13 +13,13 @@ namespace QuaraRex.Document.Printer
         Thickness _Margin;
 
 
-        public static readonly PageLayout A4L = new PageLayout("29.7cm", "42cm", "3.18cm", "2.54cm");
+        public static readonly PageLayout A4L = new PageLayout("29.7cm", "21cm", "3.18cm", "2.54cm");
         /// <summary>
         /// Used by the preview: 2cm margins left and right, 1.5cm top and bottom.
         /// </summary>
         public static readonly PageLayout A4 = new PageLayout("21cm", "28.0cm", "2.0cm", "1.5cm");
-        public static readonly PageLayout A4Narrow = new PageLayout("29.7cm", "42cm", "1.27cm", "1.27cm");
-        public static readonly PageLayout A4Moderate = new PageLayout("29.7cm", "42cm", "1.91cm", "2.54cm");
+        public static readonly PageLayout A4Narrow = new PageLayout("29.7cm", "21cm", "1.27cm", "1.27cm");
+        public static readonly PageLayout A4Moderate = new PageLayout("29.7cm", "21cm", "1.91cm", "2.54cm");
 
         /// <summary>
         /// Width and Height keep the plain centimetre numbers, while Size and Margin hold converted
@@ -27,11 +28,11 @@ namespace QuaraRex.Document.Printer
         PageLayout(string w, string h, string left, string top, string right, string bottom)
         {
             double width_cm, height_cm;
-            if (Double.TryParse(w.Replace("cm", ""), out width_cm))
+            if (Double.TryParse(w.Replace("cm", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out width_cm))
             {
                 Width = width_cm;
             }
-            if (Double.TryParse(h.Replace("cm", ""), out height_cm))
+            if (Double.TryParse(h.Replace("cm", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out height_cm))
             {
                 Height = height_cm;
             }
