@@ -183,8 +183,8 @@ namespace QuaraRex.CustomerReminder.Control
         /// <summary>
         /// Only dates from exactly last year count: the year gap must be 1. For example, with the
         /// current year 2024, a due date of 3 May 2023 becomes 3 May 2024 and is kept if that lies
-        /// between SelectFrom and SelectTo inclusive; dates from this year or two or more years
-        /// back are rejected.
+        /// between SelectFrom and SelectTo inclusive; dates from this year, a later year, or two or
+        /// more years back are rejected.
         /// </summary>
         bool CompareDate(string dueDate)
         {
@@ -192,7 +192,7 @@ namespace QuaraRex.CustomerReminder.Control
 
             var vDate = Convert.ToDateTime(dueDate);
             var span = DateTime.Now.Year - vDate.Year;
-            if (span == 0 || span > 1) return false;
+            if (span != 1) return false;
 
             vDate = vDate.AddYears(span);
 
