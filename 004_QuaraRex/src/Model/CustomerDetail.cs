@@ -56,10 +56,9 @@ namespace QuaraRex.Model
         /// </summary>
         public override string ToString()
         {
-            // The joining space keeps this from ever being empty, so the ContactName branch is
-            // never taken; two blank names return " ".
+            // Two blank names leave only the joining space, which falls back to ContactName.
             var ret = ShowSurnameFirst? Surname + " " + FirstName : FirstName + " " + Surname;
-            if (!string.IsNullOrEmpty(ret))
+            if (!string.IsNullOrWhiteSpace(ret))
             {
                 return ret;
             }

@@ -250,7 +250,7 @@ namespace QuaraRex.ViewModels
             }
             if (string.IsNullOrEmpty(CustomerName))
             {
-                message += (message.Length > 0 ? "\r\n" : "") + "Invalid Worknumber";
+                message += (message.Length > 0 ? "\r\n" : "") + "Invalid Customer name";
             }
             // An MOT sign-off name is needed only when a part number contains "mot" in any case.
             if (string.IsNullOrEmpty(MotCompletedBy) && WorkList?.Where(x => x.PartNumber.ToLower().Contains("mot")).Count() > 0)
