@@ -341,14 +341,14 @@ namespace QuaraRex.Views.ScheduleAppointment
                 return ID != _appointment.ID
                     || AppointmentRef != _appointment.AppointmentRef
                     || CustomerRef != _appointment.CustomerRef
-                    || VehicleRef != _appointment.VehicleRef
-                    || WorkNumber != _appointment.WorkNumber
+                    || (VehicleRef ?? string.Empty) != _appointment.VehicleRef
+                    || (WorkNumber ?? string.Empty) != _appointment.WorkNumber
                     || BookInDateTime != _appointment.AppointmentDateTime
                     || Firstname != _appointment.FirstName
                     || Surename != _appointment.Surname
                     || PostCode != _appointment.Postcode
                     || Mobile != _appointment.Mobile
-                    || VehicleReg != _appointment.RegNumber
+                    || (VehicleReg ?? string.Empty) != _appointment.RegNumber
                     || Summary != _appointment.Summary;
             }
             return false;

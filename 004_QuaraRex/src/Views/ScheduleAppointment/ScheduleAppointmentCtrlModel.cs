@@ -29,10 +29,9 @@ namespace QuaraRex.Views.ScheduleAppointment
 
 		public ScheduleAppointmentCtrlModel()
 		{
-            // Built with no can-execute check, so the RaiseCanExecute call in OnIdle has no check
-            // to re-run.
-            MOTRemainderCommand = new Command(MOTRemainderCommandExecute);
-            PartListCommand = new Command(PartListCommandExecute);
+            // Both stay disabled while the database is read; OnIdle re-runs their checks.
+            MOTRemainderCommand = new Command(MOTRemainderCommandExecute, MOTRemainderCommandCanExecute);
+            PartListCommand = new Command(PartListCommandExecute, PartListCommandCanExecute);
         }
 
         public Command MOTRemainderCommand { get; set; }
@@ -131,6 +130,7 @@ namespace QuaraRex.Views.ScheduleAppointment
 			}
 
             MOTRemainderCommand.RaiseCanExecute();
+            PartListCommand.RaiseCanExecute();
         }
 
 		protected override void NotifyPropertyChanged(string info)
