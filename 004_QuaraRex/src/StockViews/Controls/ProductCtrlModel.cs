@@ -191,36 +191,35 @@ namespace QuaraRex.StockViews.Controls
                     break;
 
                 case "MinimumStock":
-                    // Convert.ToInt32 throws on text that is not a whole number and returns 0 for
-                    // null, so every numeric field needs a numeric string.
-                    _product.MinimumStock = Convert.ToInt32(MinimumStock);
+                    // Text that is empty or not a number (while it is typed) counts as 0.
+                    _product.MinimumStock = int.TryParse(MinimumStock, out var minimumStock) ? minimumStock : 0;
                     break;
 
                 case "MaximumStock":
-                    _product.MaximumStock = Convert.ToInt32(MaximumStock);
+                    _product.MaximumStock = int.TryParse(MaximumStock, out var maximumStock) ? maximumStock : 0;
                     break;
 
                 case "ReorderStock":
-                    _product.ReorderStock = Convert.ToInt32(ReorderStock);
+                    _product.ReorderStock = int.TryParse(ReorderStock, out var reorderStock) ? reorderStock : 0;
                     break;
 
                 case "QTYinStock":
-                    _product.QTYinStock = Convert.ToInt32(QTYinStock);
+                    _product.QTYinStock = int.TryParse(QTYinStock, out var qtyInStock) ? qtyInStock : 0;
                     break;
 
                 case "QTYDemand":
-                    _product.QTYDemand = Convert.ToInt32(QTYDemand);
+                    _product.QTYDemand = int.TryParse(QTYDemand, out var qtyDemand) ? qtyDemand : 0;
                     break;
 
                 // Trade price and markup both feed the retail price, so each of them recalculates
                 // it; UnitRetailPrice itself has no case and is never parsed back.
                 case "UnitTradePrice":
-                    _product.UnitTradePrice = Convert.ToDouble(UnitTradePrice);
+                    _product.UnitTradePrice = double.TryParse(UnitTradePrice, out var unitTradePrice) ? unitTradePrice : 0;
                     CalculateRetailPrice();
                     break;
 
                 case "MarkUp":
-                    _product.MarkUp = Convert.ToDouble(MarkUp);
+                    _product.MarkUp = double.TryParse(MarkUp, out var markUp) ? markUp : 0;
                     CalculateRetailPrice();
                     break;
             }
