@@ -201,13 +201,32 @@ namespace Tests
             Assert.Equal(new[] { "CREF0003", "VREF0003" }, new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef() });
         }
 
+        /// <summary>Each reference series continues after its largest number once it outgrows its digits.</summary>
         [Fact]
-        public void CustomerReferencePastFourDigitsFollowsTheLargest()
+        public void ReferencesPastTheirDigitsFollowTheLargest()
         {
-            var customers = new CustomerDetails(TestDatabase.NewSqlCompact());
+            var context = TestDatabase.NewSqlCompact();
+            var customers = new CustomerDetails(context);
             customers.SetItem(new CustomerDetail { CustomerRef = "CREF10000" });
             customers.SetItem(new CustomerDetail { CustomerRef = "CREF9999" });
-            Assert.Equal("CREF10001", customers.NewCustomerRef());
+            var vehicles = new VehicleDetails(context);
+            vehicles.SetItem(new VehicleDetail { VehicleRef = "VREF10000" });
+            vehicles.SetItem(new VehicleDetail { VehicleRef = "VREF9999" });
+            var appointments = new BookAppointments(context);
+            appointments.SetItem(new BookAppointment { AppointmentRef = "AREF10000" });
+            appointments.SetItem(new BookAppointment { AppointmentRef = "AREF9999" });
+            var invoices = new CustomerInvoice(context);
+            invoices.SetItem(new CustomerInvoiceItem { InvoiceNumber = "INV100000" });
+            invoices.SetItem(new CustomerInvoiceItem { InvoiceNumber = "INV99999" });
+            var work = new WorkDetails(context);
+            work.SetItem(new WorkDetail { WorkNumber = "WRK100000" });
+            work.SetItem(new WorkDetail { WorkNumber = "WRK99999" });
+            var staff = new StaffProfilesModel(context);
+            staff.SetItem(new StaffProfile { StaffProfileRef = "SPREF10000" });
+            staff.SetItem(new StaffProfile { StaffProfileRef = "SPREF9999" });
+            Assert.Equal(new[] { "CREF10001", "VREF10001", "AREF10001", "INV100001", "WRK100001", "SPREF10001" },
+                new[] { customers.NewCustomerRef(), vehicles.NewVehicleRef(), appointments.NewAppointmentRef(),
+                    invoices.NewInvoiceNumber(), work.NewWorkNumberRef(), staff.NewStaffProfileRef() });
         }
     }
 }

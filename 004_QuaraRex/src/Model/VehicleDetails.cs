@@ -48,9 +48,9 @@ namespace QuaraRex.Model
 
         public int VehicleRefID()
         {
-            // This is a string sort, so it matches numeric order only while every ref has four
-            // digits.
-            VehicleDetail last = _data.OrderBy(x => x.VehicleRef).LastOrDefault();
+            // Ordered by the number after "VREF", so "VREF10000" comes after "VREF9999"; a reference
+            // without a number comes last (and falls back), a missing one first.
+            VehicleDetail last = _data.OrderBy(x => x.VehicleRef == null ? -1 : int.TryParse(x.VehicleRef.Replace("VREF", ""), out var n) ? n : int.MaxValue).LastOrDefault();
 
             string t = last?.VehicleRef ?? string.Empty;
             int id = -1;

@@ -45,9 +45,9 @@ namespace QuaraRex.Model
 
         public int WorkNumberRefID()
         {
-            // A string sort, so it matches numeric order only while every work number has five
-            // digits.
-            WorkDetail last = _data.OrderBy(x => x.WorkNumber).LastOrDefault();
+            // Ordered by the number after "WRK", so "WRK100000" comes after "WRK99999"; a number
+            // that does not parse comes last (and falls back), a missing one first.
+            WorkDetail last = _data.OrderBy(x => x.WorkNumber == null ? -1 : int.TryParse(x.WorkNumber.Replace("WRK", ""), out var n) ? n : int.MaxValue).LastOrDefault();
 
             string t = last?.WorkNumber ?? string.Empty;
             int id = -1;
