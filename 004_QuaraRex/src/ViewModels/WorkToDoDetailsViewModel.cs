@@ -45,8 +45,8 @@ namespace QuaraRex.ViewModels
                     // as it was.
                     if (SelectedVehicle == null)
                         return;
-                    // Keeping the ID lets IsDetailsValid compare the selection with the vehicle
-                    // the job was loaded for.
+                    // The chosen vehicle's ID is kept, so a job with no lines yet can take another
+                    // of the customer's vehicles; IsDetailsValid then fails only with none chosen.
                     _vehicleId = SelectedVehicle.ID;
                     break;
                 case "WorkList":

@@ -109,8 +109,8 @@ namespace QuaraRex.Views.ScheduleAppointment
             {
                 // A booking that was not stored (not valid) draws no tile.
                 case true when view.DataModel.ID > 0:
-                    // Kept in the list so the new tile is shown again when the calendar is
-                    // redrawn.
+                    // Kept in the list of this screen's tiles; a redraw shows the stored booking
+                    // instead.
                     _bookingList.Add(new BookingTextBlock(SetBookingDate, view.DataModel.NewBookAppointment));
                     WeekCalendarContext.ShowBooking(view.DataModel.BookInDateTime, _bookingList.Last());
                     DatabaseInterface.DatabaseFactory.Refresh(Application.Current.MainWindow);
