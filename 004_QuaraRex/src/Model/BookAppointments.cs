@@ -34,9 +34,7 @@ namespace QuaraRex.Model
 
         public int AppointmentRefID()
         {
-            // Ordered by the number after "AREF", so "AREF10000" comes after "AREF9999"; a reference
-            // without a number comes last (and falls back), a missing one first.
-            string t = _data.OrderBy(x => x.AppointmentRef == null ? -1 : int.TryParse(x.AppointmentRef.Replace("AREF", ""), out var n) ? n : int.MaxValue).LastOrDefault()?.AppointmentRef ?? string.Empty;
+            string t = _data.OrderBy(x => References.Order(x.AppointmentRef, "AREF")).LastOrDefault()?.AppointmentRef ?? string.Empty;
             int id = -1;
             if (int.TryParse(t.Replace("AREF", ""), out id))
             {

@@ -52,9 +52,7 @@ namespace QuaraRex.Model
         /// </summary>
         public int CustomerRefID()
         {
-            // Ordered by the number after "CREF", so "CREF10000" comes after "CREF9999"; a reference
-            // without a number comes last (and falls back below), a missing one first.
-            var lastRef = this._data.OrderBy(x => x.CustomerRef == null ? -1 : int.TryParse(x.CustomerRef.Replace("CREF", ""), out var n) ? n : int.MaxValue).LastOrDefault()?.CustomerRef;
+            var lastRef = this._data.OrderBy(x => References.Order(x.CustomerRef, "CREF")).LastOrDefault()?.CustomerRef;
             if (lastRef == null)
             {
                 // With no rows this yields "CREF0000", so the result is 1.

@@ -34,9 +34,7 @@ namespace QuaraRex.Model
 
         public int InvoiceNumberID()
         {
-            // Ordered by the number after "INV", so "INV100000" comes after "INV99999"; a number
-            // that does not parse comes last (and falls back), a missing one first.
-            string t = _data.OrderBy(x => x.InvoiceNumber == null ? -1 : int.TryParse(x.InvoiceNumber.Replace("INV", ""), out var n) ? n : int.MaxValue).LastOrDefault()?.InvoiceNumber ?? string.Empty;
+            string t = _data.OrderBy(x => References.Order(x.InvoiceNumber, "INV")).LastOrDefault()?.InvoiceNumber ?? string.Empty;
             int id = -1;
             if (int.TryParse(t.Replace("INV", ""), out id))
             {

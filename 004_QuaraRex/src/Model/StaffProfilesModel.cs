@@ -49,9 +49,7 @@ namespace QuaraRex.Model
 
         public int StaffProfileRefID()
         {
-            // Ordered by the number after "SPREF", so "SPREF10000" comes after "SPREF9999"; a
-            // reference without a number comes last (and falls back), a missing one first.
-            var lastRef = this._data.OrderBy(x => x.StaffProfileRef == null ? -1 : int.TryParse(x.StaffProfileRef.Replace("SPREF", ""), out var n) ? n : int.MaxValue).LastOrDefault();
+            var lastRef = this._data.OrderBy(x => References.Order(x.StaffProfileRef, "SPREF")).LastOrDefault();
             var profileRef = lastRef?.StaffProfileRef;;
             if (profileRef == null)
             {

@@ -48,9 +48,7 @@ namespace QuaraRex.Model
 
         public int VehicleRefID()
         {
-            // Ordered by the number after "VREF", so "VREF10000" comes after "VREF9999"; a reference
-            // without a number comes last (and falls back), a missing one first.
-            VehicleDetail last = _data.OrderBy(x => x.VehicleRef == null ? -1 : int.TryParse(x.VehicleRef.Replace("VREF", ""), out var n) ? n : int.MaxValue).LastOrDefault();
+            VehicleDetail last = _data.OrderBy(x => References.Order(x.VehicleRef, "VREF")).LastOrDefault();
 
             string t = last?.VehicleRef ?? string.Empty;
             int id = -1;

@@ -45,9 +45,7 @@ namespace QuaraRex.Model
 
         public int WorkNumberRefID()
         {
-            // Ordered by the number after "WRK", so "WRK100000" comes after "WRK99999"; a number
-            // that does not parse comes last (and falls back), a missing one first.
-            WorkDetail last = _data.OrderBy(x => x.WorkNumber == null ? -1 : int.TryParse(x.WorkNumber.Replace("WRK", ""), out var n) ? n : int.MaxValue).LastOrDefault();
+            WorkDetail last = _data.OrderBy(x => References.Order(x.WorkNumber, "WRK")).LastOrDefault();
 
             string t = last?.WorkNumber ?? string.Empty;
             int id = -1;
