@@ -37,9 +37,15 @@ namespace TelriLia
         /// </summary>
         public void GetStatus()
         {
+            NetworkItem[] items;
+            // The list is read under the lock NetworkList takes to change it
+            lock (this)
+            {
+                items = this.Where(x => x != null).ToArray();
+            }
             using (var ping = new Ping())
             {
-                foreach (var item in this.Where(x => x != null).ToArray())
+                foreach (var item in items)
                 {
                     try
                     {

@@ -62,7 +62,8 @@ namespace TelriLia
         public void ClearList()
         {
             // The timer is stopped so a tick cannot rebuild the list while it is being cleared and
-            // refilled. It is restarted after the change event.
+            // refilled. It is restarted after the change event, unless a check is still awaited:
+            // that check restarts it when it ends, so no second check runs beside it.
             _dispatcherTimer.Stop();
             // A check still running on a worker thread refills this list under the same lock.
             lock (_driveStatus)
@@ -73,7 +74,10 @@ namespace TelriLia
                 AddRange(_driveStatus.Where(x => x != null));
             }
             ChangeStatus?.Invoke(this, new NetworkArg(true));
-            _dispatcherTimer.Start();
+            if (!_isChecking)
+            {
+                _dispatcherTimer.Start();
+            }
         }
 
         /// <summary>
@@ -84,6 +88,7 @@ namespace TelriLia
             // Stopping the timer prevents overlapping checks while the awaited task runs. The
             // timer is only restarted once the task finishes or fails.
             _dispatcherTimer.Stop();
+            _isChecking = true;
 
             try
             {
@@ -93,17 +98,22 @@ namespace TelriLia
                 {
                     // Check if the found list matches the new computers
                     var query = _driveStatus.Where(x => x != null);
-                    // Only the count is compared. A different set of computers with the same count
-                    // is reported as unchanged.
-                    if (query.Count() != Count)
+                    bool changed;
+                    // Compare and save the new list under the lock ClearList takes
+                    lock (_driveStatus)
                     {
-                        // Save the new list, under the lock ClearList takes
-                        lock (_driveStatus)
+                        // Only the count is compared. A different set of computers with the same
+                        // count is reported as unchanged.
+                        changed = query.Count() != Count;
+                        if (changed)
                         {
                             Clear();
                             AddRange(query);
                         }
-                        
+                    }
+
+                    if (changed)
+                    {
                         // Notify that the list has changed
                         ChangeStatus?.Invoke(this, new NetworkArg(true));
                     }
@@ -130,6 +140,7 @@ namespace TelriLia
             // Any failure in the check is swallowed, so polling continues here at the 2 s
             // interval.
             _dispatcherTimer.Interval = new TimeSpan(0, 0, 2);
+            _isChecking = false;
             _dispatcherTimer.Start();
         }
         #endregion
@@ -154,6 +165,11 @@ namespace TelriLia
         ///     Timer that checks the network status
         /// </summary>
         private DispatcherTimer _dispatcherTimer;
+
+        /// <summary>
+        ///     True while a network check is awaited
+        /// </summary>
+        private bool _isChecking;
 
         /// <summary>
         ///     The available computers on the network
