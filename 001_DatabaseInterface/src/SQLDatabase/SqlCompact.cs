@@ -64,7 +64,7 @@ namespace DatabaseInterface.SQLDatabase
     public override void ExecuteSQL(string sql, object value)
     {
       var parameters = value is DataRow row
-        ? row.Table.Columns.Cast<DataColumn>().Where(x => Names(sql, x.ColumnName)).Select(x => new SqlCeParameter("@" + x.ColumnName, row[x]))
+        ? CreateSqlCeParameter(sql, row)
         : value.GetType().GetProperties().Where(x => Names(sql, x.Name)).Select(x => new SqlCeParameter("@" + x.Name, x.GetValue(value, null)));
       SqlCeParameter[] dbParameters = parameters.ToArray();
       if (dbParameters.Length < 1)
@@ -87,7 +87,15 @@ namespace DatabaseInterface.SQLDatabase
     /// </summary>
     public override DataTable ExecuteQuery(string sql, DataRow row)
     {
-      return ExecuteQuery(sql, row.Table.Columns.Cast<DataColumn>().Where(x => Names(sql, x.ColumnName)).Select(x => new SqlCeParameter("@" + x.ColumnName, row[x])).ToArray());
+      return ExecuteQuery(sql, CreateSqlCeParameter(sql, row).ToArray());
+    }
+
+    /// <summary>
+    /// The row's columns whose @names stand in the SQL text, as parameters.
+    /// </summary>
+    private static IEnumerable<SqlCeParameter> CreateSqlCeParameter(string sql, DataRow row)
+    {
+      return row.Table.Columns.Cast<DataColumn>().Where(x => Names(sql, x.ColumnName)).Select(x => new SqlCeParameter("@" + x.ColumnName, row[x]));
     }
 
     private static bool Names(string sql, string name)
