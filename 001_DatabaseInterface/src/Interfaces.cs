@@ -64,7 +64,7 @@ namespace DatabaseInterface
         IEnumerable<T> ExecuteSQL<T>(string sql);
         void ExecuteSQL(string sql, object value);
         DataTable ExecuteQuery(string sql, DataRow row);
-        IEnumerable<DataRow> GetColumnNames(string columnName);
+        IEnumerable<DataRow> GetColumnNames(string tableName);
         string InsertSql<T>(string table, string primaryKey);
         string InsertSql(DataRow row, string primaryKey);
         bool TableExits(string tableName);

@@ -27,7 +27,7 @@ namespace DatabaseInterface.SQLDatabase
         public abstract DataTable ExecuteSQL(string sql);
         public abstract void ExecuteSQL(string sql, object value);
         public abstract DataTable ExecuteQuery(string sql, DataRow row);
-        public abstract IEnumerable<DataRow> GetColumnNames(string columnName);
+        public abstract IEnumerable<DataRow> GetColumnNames(string tableName);
         public abstract bool TableExits(string TableName);
         protected abstract string GetSQLTypeAsString(Type dataType);
 
@@ -354,8 +354,8 @@ namespace DatabaseInterface.SQLDatabase
             if (TableExits(Table.TableName))
                 return string.Empty;
 
-            var caplitals = new StringBuilder();
-            caplitals.AppendFormat("CREATE TABLE [{0}] ({1}   ", Table.TableName, Environment.NewLine);
+            var sqlStr = new StringBuilder();
+            sqlStr.AppendFormat("CREATE TABLE [{0}] ({1}   ", Table.TableName, Environment.NewLine);
 
             bool firstcol = true;
             foreach (System.Data.DataColumn column in Table.Columns.OfType<DataColumn>())
@@ -363,21 +363,21 @@ namespace DatabaseInterface.SQLDatabase
                 if (firstcol)
                     firstcol = false;
                 else
-                    caplitals.Append("   ,");
+                    sqlStr.Append("   ,");
 
                 // BASIC COLUMN INFO:
                 if( column.ColumnName == primaryKey)
-                  caplitals.AppendFormat("[{0}] int IDENTITY(1,1) PRIMARY KEY  {1}", primaryKey, Environment.NewLine);
+                  sqlStr.AppendFormat("[{0}] int IDENTITY(1,1) PRIMARY KEY  {1}", primaryKey, Environment.NewLine);
                 else
-                    caplitals.AppendFormat("[{0}] {1} {2} {3}"
+                    sqlStr.AppendFormat("[{0}] {1} {2} {3}"
                      , column.ColumnName, GetSQLTypeAsString(column.DataType)
                      , column.AllowDBNull == true ? "" : "NOT NULL"
                      , Environment.NewLine);
 
             }
-            caplitals.AppendFormat(")");
+            sqlStr.AppendFormat(")");
 
-            return caplitals.ToString();
+            return sqlStr.ToString();
         }
         #endregion
 

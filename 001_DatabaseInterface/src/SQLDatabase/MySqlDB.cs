@@ -268,17 +268,17 @@ namespace DatabaseInterface.SQLDatabase
 
       str.AppendFormat("CREATE TABLE {0} ({1}   ", Table.TableName, Environment.NewLine);
       bool first = true;
-      foreach (var row in Table.Columns.OfType<DataColumn>())
+      foreach (var column in Table.Columns.OfType<DataColumn>())
       {
         if (first)
           first = false;
         else
           str.Append("   ,");
 
-        if (row.ColumnName == primaryKey)
-          str.AppendFormat("{0} {1} not null AUTO_INCREMENT PRIMARY KEY {2}", primaryKey, GetSQLTypeAsString(row.DataType), Environment.NewLine);
+        if (column.ColumnName == primaryKey)
+          str.AppendFormat("{0} {1} not null AUTO_INCREMENT PRIMARY KEY {2}", primaryKey, GetSQLTypeAsString(column.DataType), Environment.NewLine);
         else
-          str.AppendFormat("{0} {1} {2} {3}", row.ColumnName, GetSQLTypeAsString(row.DataType).ToUpper(), row.AllowDBNull ? "" : " NOT NULL", Environment.NewLine);
+          str.AppendFormat("{0} {1} {2} {3}", column.ColumnName, GetSQLTypeAsString(column.DataType).ToUpper(), column.AllowDBNull ? "" : " NOT NULL", Environment.NewLine);
       }
       str.AppendFormat(")");
       return str.ToString();

@@ -188,15 +188,15 @@ namespace DatabaseInterface.SQLDatabase
         throw new Exception("Error executing \n" + sql, ex);
       }
     }
-    public IEnumerable<DataRow> GetColumnNames(string columnName)
+    public IEnumerable<DataRow> GetColumnNames(string tableName)
     {
       try
       {
-        return _database.GetColumnNames(columnName);
+        return _database.GetColumnNames(tableName);
       }
       catch (Exception ex)
       {
-        throw new Exception("Unable to find column \n" + columnName, ex);
+        throw new Exception("Unable to find column \n" + tableName, ex);
       }
 
     }

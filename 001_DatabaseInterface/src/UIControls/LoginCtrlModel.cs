@@ -103,8 +103,7 @@ namespace DatabaseInterface.UIControls
         /// </summary>
         private void CreateDatabaseCommandExecute(object parameter)
         {
-            SQLContext context = new SQLContext(NewDefaultLogin as DefaultLogin);
-            context.CreateDatabase();
+            new SQLContext(NewDefaultLogin).CreateDatabase();
         }
         private bool CreateDatabaseCommandCanExecute(object parameter)
         {

@@ -22,8 +22,8 @@ namespace DatabaseInterface.Views
             switch (info)
             {
                 case nameof(AppCodeItem):
-                    var p = AccesLevelEnumList.Value(AppCodeItem);
-                    AccessLevelItem = AccesLevelEnumList.Value(p);
+                    var level = AccesLevelEnumList.Value(AppCodeItem);
+                    AccessLevelItem = AccesLevelEnumList.Value(level);
                     break;
             }
             IgnorePropertyChange = false;

@@ -60,11 +60,11 @@ namespace DatabaseInterface.Views
         #endregion
     }
 
-    public class LoginViewModel1 : WindowViewModel
+    public class DefaultLoginViewModel : WindowViewModel
     {
         protected Default.DefaultLogin _selectedLogin;
         protected System.Collections.Generic.Dictionary<int, Default.DefaultLogin> _changedDic = new System.Collections.Generic.Dictionary<int, Default.DefaultLogin>();
-        public LoginViewModel1()
+        public DefaultLoginViewModel()
             : base()
         {
             CreateDatabaseCommand = new Command(CreateDatabaseCommandExecute, CreateDatabaseCommandCanExecute);
@@ -101,10 +101,8 @@ namespace DatabaseInterface.Views
                 case nameof(Location): login.Location = Location; break;
                 case nameof(IP): login.IP = IP; break;
                 case nameof(Port): login.Port = Port; break;
-                // AppCode and AppKey are set through the ApplicationKey cast, so they are matched
-                // by their literal property names.
-                case "AppCode": login.AppCode = ((ApplicationKey)this).AppCode; break;
-                case "AppKey": login.AppKey = ((ApplicationKey)this).AppKey; break;
+                case "AppCode": login.AppCode = AppCode; break;
+                case "AppKey": login.AppKey = AppKey; break;
             }
         }
 
@@ -188,8 +186,8 @@ namespace DatabaseInterface.Views
             Port = login.Port;
             UserName = login.UserName;
             Password = login.Password;
-            ((ApplicationKey)this).AppCode = login.AppCode;
-            ((ApplicationKey)this).AppKey = login.AppKey;
+            AppCode = login.AppCode;
+            AppKey = login.AppKey;
             if (string.IsNullOrEmpty(login.DataSource))
                 DatabasePath = DatabaseName = string.Empty;
             else
@@ -238,8 +236,8 @@ namespace DatabaseInterface.Views
                 DataSource = DataSource,
                 UserName = UserName,
                 Password = Password,
-                AppCode = ((ApplicationKey)this).AppCode,
-                AppKey = ((ApplicationKey)this).AppKey,
+                AppCode = AppCode,
+                AppKey = AppKey,
             };
             // Compares the rebuilt login with the one loaded in UpdateView.
             if (_selectedLogin.DatabaseType == login.DatabaseType
