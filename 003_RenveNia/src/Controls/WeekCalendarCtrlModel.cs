@@ -75,8 +75,7 @@ namespace RenveNia.Controls
         {
             // Steps back to the Sunday that starts the week, e.g. Wednesday the 10th minus 3 days
             // gives Sunday the 7th.
-            var dayofweek = ((int)date.DayOfWeek) * -1;
-            var newdate = date.AddDays(dayofweek);
+            var newdate = date.AddDays(((int)date.DayOfWeek) * -1);
             SundayDay = SetDate(newdate);
             MondayDay = SetDate(newdate.AddDays(1));
             TuesdayDay = SetDate(newdate.AddDays(2));
@@ -92,8 +91,7 @@ namespace RenveNia.Controls
         /// </summary>
         public void ShowSelectedDate(DateTime date)
         {
-            var day = ((int)date.DayOfWeek) * -1;
-            var newdate = date.AddDays(day);
+            var newdate = date.AddDays(((int)date.DayOfWeek) * -1);
             SetDate(newdate, ActualWidth);
 
             // Columns are matched on day-of-month only. Within a single seven-day week this number

@@ -164,8 +164,7 @@ namespace RenveNia.Controls
             // on the selected day. The last row (24) would be the next day's midnight, so it gives
             // 23:00.
             var hour = Math.Min((int)border.Tag + 1, 23);
-            var timsSpan = new TimeSpan(hour, 0, 0);
-            PropertyCollection.FireSelectionChanged(new CalenderTime(this) { Date = SelectedDate.Date + timsSpan });
+            PropertyCollection.FireSelectionChanged(new CalenderTime(this) { Date = SelectedDate.Date + new TimeSpan(hour, 0, 0) });
             DispatchService.DoEvents();
         }
 
