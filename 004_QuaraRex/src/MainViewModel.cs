@@ -105,26 +105,26 @@ namespace QuaraRex
         public TallaRio.Command MenuSetupUserCommand { get; set; }
         private void MenuSetupUserCommandExecute(object parameter)
         {
-            var nf = new AddUserLoginView()
+            var addUserView = new AddUserLoginView()
             {
                 Owner = Application.Current.MainWindow,
 
             };
 
-            nf.DataModel.AccessLevelTypes.AddRange(Enum.GetNames(typeof(UserTypes)));
-            nf.ShowDialog();
+            addUserView.DataModel.AccessLevelTypes.AddRange(Enum.GetNames(typeof(UserTypes)));
+            addUserView.ShowDialog();
             UpdateView();
         }
         public TallaRio.Command MenuCustomersCommand { get; set; }
         private void MenuCustomersCommandExecute(object parameter)
         {
             var selCustormerView = new SelectCustormerView();
-            selCustormerView.Owner = App.MainForm as Window;
+            selCustormerView.Owner = App.MainForm;
             if (selCustormerView.ShowDialog() == true)
             {
                 var custmorView = new CustomerDetailView
                 {
-                    Owner = App.MainForm as Window
+                    Owner = App.MainForm
                 };
                 custmorView.DataModel.UpdateView(selCustormerView.DataModel.CustomerItem);
                 custmorView.ShowDialog();
@@ -137,12 +137,12 @@ namespace QuaraRex
         private void MenuVehicleCommandExecute(object parameter)
         {
             var selVehicleView = new SelectVehicleView();
-            selVehicleView.Owner = App.MainForm as Window;
+            selVehicleView.Owner = App.MainForm;
             if (selVehicleView.ShowDialog() == true)
             {
                 var vehicleView = new VehicleDetailView();
                 vehicleView.DataModel.UpdateView(selVehicleView.DataModel.VehicleItem);
-                vehicleView.Owner = App.MainForm as Window;
+                vehicleView.Owner = App.MainForm;
                 vehicleView.ShowDialog();
 
             }
@@ -156,7 +156,7 @@ namespace QuaraRex
         {
             var staffprofilesview = new StaffProfilesView();
 
-            staffprofilesview.Owner = App.MainForm as Window;
+            staffprofilesview.Owner = App.MainForm;
 
             staffprofilesview.ShowDialog();
             UpdateView();
@@ -166,11 +166,11 @@ namespace QuaraRex
 
         private void EditDocumentLayoutCommandExecute(object parameter)
         {
-            var advicly = (Window)new CynoRel.SkinEditorView();
+            var skinEditorView = new CynoRel.SkinEditorView();
 
-            advicly.Owner = App.MainForm as Window;
+            skinEditorView.Owner = App.MainForm;
 
-            advicly.ShowDialog();
+            skinEditorView.ShowDialog();
 
             UpdateView();
         }

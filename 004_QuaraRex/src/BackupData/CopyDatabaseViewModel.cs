@@ -49,9 +49,9 @@ namespace QuaraRex.BackupData
         {
             base.OnWindowClosed(sender, e);
             if (!File.Exists(DestinationPath)) return;
-            string destinationPath = Path.GetDirectoryName(DestinationPath);
+            string destinationFolder = Path.GetDirectoryName(DestinationPath);
             string file = string.Format("{0}_{1}_{2}.sdf", DateTime.Now.Day, DateTime.Now.Month.ToString(), DateTime.Now.Year);
-            File.Copy(DestinationPath, Path.Combine(destinationPath, file), true);
+            File.Copy(DestinationPath, Path.Combine(destinationFolder, file), true);
         }
 
         /// <summary>

@@ -436,12 +436,12 @@ namespace QuaraRex.Document
                         // PaymentMethodString.
                         txt.IsReadOnly = true;
 
-                        Binding binAdvice = new Binding();
-                            binAdvice.Path = new PropertyPath(nameof(PaymentMethodString));
-                            binAdvice.Mode = BindingMode.TwoWay;
-                            binAdvice.Source = this;
+                        Binding binPaymentMethod = new Binding();
+                            binPaymentMethod.Path = new PropertyPath(nameof(PaymentMethodString));
+                            binPaymentMethod.Mode = BindingMode.TwoWay;
+                            binPaymentMethod.Source = this;
                         txt.DataContext = this;
-                        txt.SetBinding(TextBox.TextProperty, binAdvice);
+                        txt.SetBinding(TextBox.TextProperty, binPaymentMethod);
                     }
 
                     // This runs after the binding is attached. For the three bound fields, the value

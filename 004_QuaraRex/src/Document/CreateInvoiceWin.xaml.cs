@@ -80,7 +80,7 @@ namespace QuaraRex.Document
                 using (XpsDocument xps = new XpsDocument(package, CompressionOption.NotCompressed, uri.ToString())) {
                     System.Windows.Xps.XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(xps);
                     writer.Write(doc);
-                    FixedDocument fd2 = xps.GetFixedDocumentSequence().References[0].GetDocument(true);
+                    FixedDocument fd = xps.GetFixedDocumentSequence().References[0].GetDocument(true);
                                                                                                                 
                     PrintDialog pd = new PrintDialog();
                     try {

@@ -34,13 +34,13 @@ namespace QuaraRex.Document
         /// </summary>
         public PageLayoutIndex GetIndexPage(string pageName)
         {
-            var o = new PageLayoutIndex();
-            var valueFunc = _db.DB.ExecuteSQL<PageLayoutIndex>(
+            var page = new PageLayoutIndex();
+            var rows = _db.DB.ExecuteSQL<PageLayoutIndex>(
                 $@"SELECT * FROM {TableNameIndex}
  WHERE PageName = '{pageName?.Replace("'", "''")}'");
-            if (valueFunc.ToArray().Length != 0)
-                o = valueFunc.First();
-            return o;
+            if (rows.ToArray().Length != 0)
+                page = rows.First();
+            return page;
         }
 
         public const string TableNameIndex = "PageLayoutIndex";

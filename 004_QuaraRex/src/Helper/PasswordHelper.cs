@@ -64,7 +64,7 @@ namespace QuaraRex.Helper
             // even when Attach is false. A sender that is not a PasswordBox throws here.
             passwordBox.PasswordChanged -= PasswordChanged;
 
-            if (!(bool)GetIsUpdating(passwordBox))
+            if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Password = (string)e.NewValue;
             }

@@ -34,9 +34,9 @@ namespace QuaraRex.Model
 
         public int AppointmentRefID()
         {
-            string t = _data.OrderBy(x => References.Order(x.AppointmentRef, "AREF")).LastOrDefault()?.AppointmentRef ?? string.Empty;
+            string lastRef = _data.OrderBy(x => References.Order(x.AppointmentRef, "AREF")).LastOrDefault()?.AppointmentRef ?? string.Empty;
             int id = -1;
-            if (int.TryParse(t.Replace("AREF", ""), out id))
+            if (int.TryParse(lastRef.Replace("AREF", ""), out id))
             {
                 id++;
             }

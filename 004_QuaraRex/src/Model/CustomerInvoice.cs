@@ -34,9 +34,9 @@ namespace QuaraRex.Model
 
         public int InvoiceNumberID()
         {
-            string t = _data.OrderBy(x => References.Order(x.InvoiceNumber, "INV")).LastOrDefault()?.InvoiceNumber ?? string.Empty;
+            string lastRef = _data.OrderBy(x => References.Order(x.InvoiceNumber, "INV")).LastOrDefault()?.InvoiceNumber ?? string.Empty;
             int id = -1;
-            if (int.TryParse(t.Replace("INV", ""), out id))
+            if (int.TryParse(lastRef.Replace("INV", ""), out id))
             {
                 id++;
             }

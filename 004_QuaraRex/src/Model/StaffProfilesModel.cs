@@ -49,8 +49,8 @@ namespace QuaraRex.Model
 
         public int StaffProfileRefID()
         {
-            var lastRef = this._data.OrderBy(x => References.Order(x.StaffProfileRef, "SPREF")).LastOrDefault();
-            var profileRef = lastRef?.StaffProfileRef;;
+            var last = this._data.OrderBy(x => References.Order(x.StaffProfileRef, "SPREF")).LastOrDefault();
+            var profileRef = last?.StaffProfileRef;
             if (profileRef == null)
             {
                 profileRef = StaffProfileRef(0);

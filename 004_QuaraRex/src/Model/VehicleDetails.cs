@@ -50,11 +50,11 @@ namespace QuaraRex.Model
         {
             VehicleDetail last = _data.OrderBy(x => References.Order(x.VehicleRef, "VREF")).LastOrDefault();
 
-            string t = last?.VehicleRef ?? string.Empty;
+            string lastRef = last?.VehicleRef ?? string.Empty;
             int id = -1;
             // When the parse fails, TryParse sets id to 0, not -1. So no rows, or a non-numeric
             // ref, returns 0 and triggers the fallback above.
-            if(int.TryParse(t.Replace("VREF", ""), out id))
+            if(int.TryParse(lastRef.Replace("VREF", ""), out id))
             {
                 id++;
             }

@@ -47,11 +47,11 @@ namespace QuaraRex.Model
         {
             WorkDetail last = _data.OrderBy(x => References.Order(x.WorkNumber, "WRK")).LastOrDefault();
 
-            string t = last?.WorkNumber ?? string.Empty;
+            string lastRef = last?.WorkNumber ?? string.Empty;
             int id = -1;
             // A failed parse sets id to 0. That is below 1, so NewWorkNumberRef falls back to the
             // table's MAX(ID).
-            if (int.TryParse(t.Replace("WRK", ""), out id))
+            if (int.TryParse(lastRef.Replace("WRK", ""), out id))
             {
                 id++;
             }
@@ -70,8 +70,7 @@ namespace QuaraRex.Model
         /// </summary>
         public WorkDetail GetItem(string workNumber)
         {
-            IEnumerable<WorkDetail> rv = GetItems(workNumber);
-            return rv.FirstOrDefault();
+            return GetItems(workNumber).FirstOrDefault();
         }
 
         public IEnumerable<WorkDetail> GetItems(string workNumber)
@@ -169,10 +168,10 @@ namespace QuaraRex.Model
             {
                 try
                 {
-                    double Qty = DQty == 0 ? this.Qty : DQty;
-                    double preVAT = UnitPrice * Qty;
-                    double VAT = this.VAT == 0 ? 0 : preVAT * this.VAT / 100;
-                    return Math.Round(preVAT + VAT, 2);
+                    double qty = DQty == 0 ? this.Qty : DQty;
+                    double preVAT = UnitPrice * qty;
+                    double vatAmount = this.VAT == 0 ? 0 : preVAT * this.VAT / 100;
+                    return Math.Round(preVAT + vatAmount, 2);
                 }
                 catch (Exception)
                 { }

@@ -58,40 +58,40 @@ namespace QuaraRex.StockViews
 
         private void OnSelectionChanged(object sender, PropertyEventArgs e)
         {
-            var item2 = e as SelectedEventArg<StockItem>;
+            var args = e as SelectedEventArg<StockItem>;
             // Other parts raise the same event with other types.
-            if (item2 == null) return;
-            var item1 = item2.Item;
+            if (args == null) return;
+            var product = args.Item;
             // Only edits to the product currently selected are tracked. Events for other items are
             // ignored.
-            if (item1.ID != SelectedProduct?.ID) return;
+            if (product.ID != SelectedProduct?.ID) return;
 
             // If the edited item again matches the selected product field by field, the edit has
             // been undone, so any pending entry for that ID is dropped.
-            if (item1.GroupName == SelectedProduct.GroupName &&
-                item1.Location == SelectedProduct.Location &&
-                item1.SupplierID == SelectedProduct.SupplierID &&
-                item1.SupplierName == SelectedProduct.SupplierName &&
-                item1.PartNumber == SelectedProduct.PartNumber &&
-                item1.LabourItem == SelectedProduct.LabourItem &&
-                item1.Description == SelectedProduct.Description &&
-                item1.MinimumStock == SelectedProduct.MinimumStock &&
-                item1.MaximumStock == SelectedProduct.MaximumStock &&
-                item1.ReorderStock == SelectedProduct.ReorderStock &&
-                item1.QTYinStock == SelectedProduct.QTYinStock &&
-                item1.QTYDemand == SelectedProduct.QTYDemand &&
-                item1.UnitTradePrice == SelectedProduct.UnitTradePrice &&
-                item1.MarkUp == SelectedProduct.MarkUp &&
-                item1.UnitRetailPrice == SelectedProduct.UnitRetailPrice)
+            if (product.GroupName == SelectedProduct.GroupName &&
+                product.Location == SelectedProduct.Location &&
+                product.SupplierID == SelectedProduct.SupplierID &&
+                product.SupplierName == SelectedProduct.SupplierName &&
+                product.PartNumber == SelectedProduct.PartNumber &&
+                product.LabourItem == SelectedProduct.LabourItem &&
+                product.Description == SelectedProduct.Description &&
+                product.MinimumStock == SelectedProduct.MinimumStock &&
+                product.MaximumStock == SelectedProduct.MaximumStock &&
+                product.ReorderStock == SelectedProduct.ReorderStock &&
+                product.QTYinStock == SelectedProduct.QTYinStock &&
+                product.QTYDemand == SelectedProduct.QTYDemand &&
+                product.UnitTradePrice == SelectedProduct.UnitTradePrice &&
+                product.MarkUp == SelectedProduct.MarkUp &&
+                product.UnitRetailPrice == SelectedProduct.UnitRetailPrice)
             {
-                if (_changedDic.ContainsKey(item1.ID)) _changedDic.Remove(item1.ID);
+                if (_changedDic.ContainsKey(product.ID)) _changedDic.Remove(product.ID);
                 return;
             }
 
             // Add on first edit, then overwrite, so the dictionary always holds the newest copy.
-            if (!_changedDic.ContainsKey(item1.ID))
-                _changedDic.Add(item1.ID, item1);
-            _changedDic[item2.Item.ID] = item1;
+            if (!_changedDic.ContainsKey(product.ID))
+                _changedDic.Add(product.ID, product);
+            _changedDic[args.Item.ID] = product;
         }
 
         protected override void NotifyPropertyChanged(string info)
@@ -105,17 +105,17 @@ namespace QuaraRex.StockViews
                     UpdateView(-1);
                     break;
                 case nameof(SelectedProduct):
-                    var item1 = SelectedProduct;
-                    if (item1 != null)
+                    var product = SelectedProduct;
+                    if (product != null)
                     {
                         // Show the pending edited copy if there is one, so unsaved changes survive
                         // moving the selection away and back.
-                        item1 = _changedDic.ContainsKey(item1.ID) ? _changedDic[item1.ID] : item1;
-                        ProductName = item1.PartNumber + "- " + item1.Description;
+                        product = _changedDic.ContainsKey(product.ID) ? _changedDic[product.ID] : product;
+                        ProductName = product.PartNumber + "- " + product.Description;
                     }
                     else ProductName = "??";
 
-                    ProductContext.UpdateView(item1);
+                    ProductContext.UpdateView(product);
                     break;
             }
         }
@@ -257,11 +257,11 @@ namespace QuaraRex.StockViews
             {
                 items = _stockList.Data.Where(x => x.SupplierID == SelectedSupplier.ID);
                 var dlg = MessageWindow.ShowProgressBarView("Wait ", items.Count());
-                foreach (var item2 in items.ToArray())
+                foreach (var product in items.ToArray())
                 {
                     dlg.IncrementProgressBar();
-                    item2.SupplierName = SelectedSupplier.SupplierName;
-                    _stockList.SetItem(item2);
+                    product.SupplierName = SelectedSupplier.SupplierName;
+                    _stockList.SetItem(product);
                 }
                 items = _stockList.Data.Where(x => x.SupplierName == SelectedSupplier.SupplierName);
                 dlg.Close();

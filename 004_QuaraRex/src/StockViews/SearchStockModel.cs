@@ -18,8 +18,8 @@ namespace QuaraRex.StockViews
     {
         public StockCollection(IEnumerable<StockItem> items, Action<StockControlRootNode> updateView)
         {
-            var items1 = items.GroupBy(x => x.GroupName).Select(y => new { Key = y.Key, Items = y.ToList() });
-            foreach (var item in items1)
+            var groups = items.GroupBy(x => x.GroupName).Select(y => new { Key = y.Key, Items = y.ToList() });
+            foreach (var item in groups)
             {
                 Add(new StockControlRootNode(updateView, item.Key, item.Items));
             }

@@ -52,22 +52,22 @@ namespace QuaraRex.StockViews
                     StockList = new ObservableCollection<StockItem>(_stockDetails
                         .Where(x =>
                         {
-                            var partCode = string.IsNullOrEmpty(SearchDescription);
+                            var description = string.IsNullOrEmpty(SearchDescription);
                             var group = string.IsNullOrEmpty(SearchGroupName);
                             var part = string.IsNullOrEmpty(SearchPartNumber);
                             if (!part && (x.PartNumber.Length >= SearchPartNumber?.Length))
                             {
                                     part = x.PartNumber.Substring(0, SearchPartNumber.Length).ToUpper() == SearchPartNumber.ToUpper();
                            }
-                            if (!partCode && (x.Description.Length >= SearchDescription?.Length))
+                            if (!description && (x.Description.Length >= SearchDescription?.Length))
                             {
-                                partCode = x.Description.Substring(0, SearchDescription.Length).ToUpper() == SearchDescription.ToUpper();
+                                description = x.Description.Substring(0, SearchDescription.Length).ToUpper() == SearchDescription.ToUpper();
                             }
                             if (!group && (x.GroupName.Length >= SearchGroupName?.Length))
                             {
                                     group = x.GroupName.Substring(0, SearchGroupName.Length).ToUpper() == SearchGroupName.ToUpper();
                             }
-                            return part && group && partCode;
+                            return part && group && description;
                         }).OrderBy(x => x.GroupName));
                     
                     // A single remaining hit is selected automatically. Otherwise the previously

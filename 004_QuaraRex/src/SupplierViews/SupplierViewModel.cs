@@ -218,21 +218,21 @@ namespace QuaraRex.SupplierViews
         public override void UpdateView<T>(T item)
         {
             SupplierList = new ObservableCollection<SupplierDetail>(_supplierDetails.Data.OrderBy(x => x.SupplierName));
-            int supplierID = -1;
+            int index = -1;
             if (item is int)
             {
-                supplierID = (int)(object)item;
+                index = (int)(object)item;
             }
             else if (item is SupplierDetail)
             {
                 SupplierDetail supplier = item as SupplierDetail;
-                supplierID = SupplierList.IndexOf(SupplierList.FirstOrDefault(x => x.SupplierName == supplier.SupplierName));
+                index = SupplierList.IndexOf(SupplierList.FirstOrDefault(x => x.SupplierName == supplier.SupplierName));
             }
-            if(supplierID > -1 && SupplierList.Count > supplierID)
+            if(index > -1 && SupplierList.Count > index)
             {
-                SelectedSupplierIndex = supplierID;
+                SelectedSupplierIndex = index;
             }
-            else if(SupplierList.Count <= supplierID)
+            else if(SupplierList.Count <= index)
             {
                 SelectedSupplierIndex = SupplierList.Count - 1;
             }

@@ -158,7 +158,7 @@ namespace QuaraRex.ViewModels
 
         public void ExecuteFindCustomer(object obj)
         {
-            var view = new CustormerListViewWin { Owner = (Window)App.MainForm };
+            var view = new CustormerListViewWin { Owner = App.MainForm };
             view.ShowDialog();
         }
 
@@ -238,9 +238,9 @@ namespace QuaraRex.ViewModels
 
         public void OpenVehicleDialog(object obj)
         {
-            var selOwner = obj as VehicleDetail;
-            var view = selOwner == null ? new VehicleDetailDlg(this.ID) : new VehicleDetailDlg(this.ID, selOwner.ID);
-            view.Owner = (Window)App.MainForm;
+            var selVehicle = obj as VehicleDetail;
+            var view = selVehicle == null ? new VehicleDetailDlg(this.ID) : new VehicleDetailDlg(this.ID, selVehicle.ID);
+            view.Owner = App.MainForm;
             var result = view.ShowDialog();
             if (result == true)
             {

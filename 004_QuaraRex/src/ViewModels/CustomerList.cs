@@ -62,7 +62,7 @@ namespace QuaraRex.ViewModels
             // Every item starts as a possible merge target.
             this.EnableMergeInTo = true;
 
-            var stringItem = "";
+            var regNumbers = "";
             this.Panel = new System.Windows.Controls.StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
             this.Panel.Children.Add(new System.Windows.Controls.TextBlock { Text = this.Customer.CustomerRef + " : " });
 
@@ -71,10 +71,10 @@ namespace QuaraRex.ViewModels
             foreach(var v in this.VehicleDetails)
             {
                 // Each registration is followed by ", ", so "AB1, CD2, " for two vehicles.
-                stringItem += v.RegNumber + ", ";
+                regNumbers += v.RegNumber + ", ";
                 this.Panel.Children.Add(new System.Windows.Controls.CheckBox { Content = v.RegNumber == null ? "" : v.RegNumber, Margin = new System.Windows.Thickness(3, 0, 0, 0) });
             }
-            this.RegNumber = stringItem;
+            this.RegNumber = regNumbers;
         }
 
         #region Bindings

@@ -42,11 +42,11 @@ namespace QuaraRex.ViewModels
             if (e.AddedCells.Count < 1)
                 return;
 
-            var e1 = e.AddedCells[0].Column.DisplayIndex;
-            var e2 = e.AddedCells[0].Item as DataGridRow;
-            var e3 = e.AddedCells[0].Column.SortMemberPath;
-            var p = e2.Item.GetType().GetProperty(e3);
-            var value = p.GetValue(e2.Item);
+            var displayIndex = e.AddedCells[0].Column.DisplayIndex;
+            var row = e.AddedCells[0].Item as DataGridRow;
+            var sortMemberPath = e.AddedCells[0].Column.SortMemberPath;
+            var property = row.Item.GetType().GetProperty(sortMemberPath);
+            var value = property.GetValue(row.Item);
         }
 
         public ICommand ShowCustomerListCommand { get; set; }
@@ -132,7 +132,7 @@ namespace QuaraRex.ViewModels
             // Maps DayOfWeek so Monday is 1 and Sunday is 7 (Sunday's 0 becomes 7), which matches
             // the Monday..Sunday column indexes after the Time column at index 0. Example:
             // Wednesday gives 3.
-            _currentDay = (int)SelectedDate.DayOfWeek + ((SelectedDate.DayOfWeek == 0) ? 7 : 0);
+            _currentDay = (int)SelectedDate.DayOfWeek + ((SelectedDate.DayOfWeek == DayOfWeek.Sunday) ? 7 : 0);
 
             // Days to add to SelectedDate to reach that week's Monday. Example: Wednesday gives 1
             // - 3 = -2.

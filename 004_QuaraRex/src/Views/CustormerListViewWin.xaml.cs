@@ -20,7 +20,7 @@ namespace QuaraRex.Views
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
-      ((TallaRio.ViewModel)ViewModel).UpdateView();
+      ViewModel.UpdateView();
     }
 
     CustomerListViewModel ViewModel

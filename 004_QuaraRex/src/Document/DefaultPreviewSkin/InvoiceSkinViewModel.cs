@@ -34,7 +34,7 @@ namespace QuaraRex.Document.DefaultPreviewSkin
             PageWidth = 900;
 
             DatabaseFactory.Model<SkinLayouts>();
-            _skinLayout = ((SkinLayouts)DatabaseFactory.Model<SkinLayouts>()).Data.FirstOrDefault(x => x.Name == "InvoiceSkinView");
+            _skinLayout = DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault(x => x.Name == "InvoiceSkinView");
 
             // The null-conditional check means a missing layout, or one with no images, leaves
             // CompanyLogo unset. A layout whose images lack "Editor_32x" gets an empty array
@@ -115,7 +115,7 @@ namespace QuaraRex.Document.DefaultPreviewSkin
         {
             // The list's UpdateView callback points back to this method, so a change made inside
             // the list rebuilds the collection and recalculates the totals.
-            _invoiceList = new VehicleInvoiceList(WorkItem.WorkNumber, (Action<VehicleInvoiceItem>)null)
+            _invoiceList = new VehicleInvoiceList(WorkItem.WorkNumber, null)
             {
                 UpdateView = UpdateView            
             };

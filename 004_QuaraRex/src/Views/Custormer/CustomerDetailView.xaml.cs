@@ -25,7 +25,7 @@ namespace QuaraRex.Views.Custormer
         private void AddVehicleCommandExecute(object param)
         {
             var view = new Views.Vehicle.SelectVehicleView();
-            view.Owner = (Window)App.MainForm;
+            view.Owner = App.MainForm;
             // Nothing happens when the dialog is cancelled or returns no vehicle.
             if (view.ShowDialog() == true && view.DataModel.VehicleItem != null)
             {

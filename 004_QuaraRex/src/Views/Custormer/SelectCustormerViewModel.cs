@@ -47,7 +47,7 @@ namespace QuaraRex.Views.Custormer
         private void CustomerCommandExecute(object param)
         {
             CustomerDetailView customerDetailView = new CustomerDetailView();
-            customerDetailView.Owner = (Window)App.MainForm;
+            customerDetailView.Owner = App.MainForm;
             customerDetailView.DataModel.UpdateView(CustomerItem);
 
             if (customerDetailView.ShowDialog() == true)

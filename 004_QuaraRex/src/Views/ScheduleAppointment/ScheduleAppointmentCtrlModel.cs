@@ -44,7 +44,7 @@ namespace QuaraRex.Views.ScheduleAppointment
         private void MOTRemainderCommandExecute(object param)
         {
             var view = new SendReminderView();
-            view.Owner = (Window)App.MainForm;
+            view.Owner = App.MainForm;
             view.ShowDialog();
 
         }

@@ -118,7 +118,7 @@ namespace QuaraRex.Views.ScheduleAppointment
 			}
 
             WorkNumber = _appointment.WorkNumber;
-			var skinLayout = ((SkinLayouts)DatabaseInterface.DatabaseFactory.Model<SkinLayouts>()).Data.FirstOrDefault(x => x.Name == "JobSheet")
+			var skinLayout = DatabaseInterface.DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault(x => x.Name == "JobSheet")
                 ?? JobSheetSkin.Create();
             // The skin is built only once; a database with no "JobSheet" layout gets the one this
             // program ships.

@@ -93,9 +93,9 @@ namespace QuaraRex.Views.Vehicle
     {
         private Model.VehicleDetails _vehicleDB;
 
-        private Model.CustomerDetails _customer;
+        private Model.CustomerDetails _customerDB;
 
-        private Model.WorkDetails _workDetail;
+        private Model.WorkDetails _workDetailDB;
 
         public SelectVehicleViewModel()
         {
@@ -241,22 +241,22 @@ namespace QuaraRex.Views.Vehicle
             // customer is opened for viewing or editing.
             if (CustomerItem == null)
             {
-                SelectCustormerView _vehicleView = new SelectCustormerView();
-                _vehicleView.Owner = App.MainForm;
-                if (_vehicleView.ShowDialog() == true)
+                SelectCustormerView customerView = new SelectCustormerView();
+                customerView.Owner = App.MainForm;
+                if (customerView.ShowDialog() == true)
                 {
-                    VehicleItem.CustomerID = _vehicleView.DataModel.CustomerItem.ID;
-                    VehicleItem.CustomerRef = _vehicleView.DataModel.CustomerItem.CustomerRef;
+                    VehicleItem.CustomerID = customerView.DataModel.CustomerItem.ID;
+                    VehicleItem.CustomerRef = customerView.DataModel.CustomerItem.CustomerRef;
                     _vehicleDB.SetItem(VehicleItem);
-                    CustomerItem = _vehicleView.DataModel.CustomerItem;
+                    CustomerItem = customerView.DataModel.CustomerItem;
                 }
             }
             else
             {
-                CustomerDetailView _vehicleView = new CustomerDetailView();
-                _vehicleView.Owner = App.MainForm;
-                _vehicleView.DataModel.UpdateView(CustomerItem);
-                DialogResult = _vehicleView.ShowDialog();
+                CustomerDetailView customerView = new CustomerDetailView();
+                customerView.Owner = App.MainForm;
+                customerView.DataModel.UpdateView(CustomerItem);
+                DialogResult = customerView.ShowDialog();
             }
         }
         #endregion
@@ -268,8 +268,8 @@ namespace QuaraRex.Views.Vehicle
             // The data models are fetched on load, before the first search; NotifyPropertyChanged
             // and UpdateSearch rely on them being set.
             _vehicleDB = DatabaseFactory.Model<Model.VehicleDetails>();
-            _customer = DatabaseFactory.Model<Model.CustomerDetails>();
-            _workDetail = DatabaseFactory.Model<Model.WorkDetails>();
+            _customerDB = DatabaseFactory.Model<Model.CustomerDetails>();
+            _workDetailDB = DatabaseFactory.Model<Model.WorkDetails>();
             UpdateSearch();
         }
         /// <summary>
@@ -302,9 +302,9 @@ namespace QuaraRex.Views.Vehicle
                     {
                         // A vehicle with no CustomerRef is matched to its customer by numeric ID;
                         // otherwise it is matched by CustomerRef.
-                        CustomerItem = _customer.Data.FirstOrDefault(x => string.IsNullOrEmpty(VehicleItem.CustomerRef) ? x.ID == VehicleItem.CustomerID : x.CustomerRef == VehicleItem.CustomerRef);
+                        CustomerItem = _customerDB.Data.FirstOrDefault(x => string.IsNullOrEmpty(VehicleItem.CustomerRef) ? x.ID == VehicleItem.CustomerID : x.CustomerRef == VehicleItem.CustomerRef);
 
-                        HasWorkDetails = !_workDetail.Data.Any(x => x.VehicleRef == VehicleItem.VehicleRef);
+                        HasWorkDetails = !_workDetailDB.Data.Any(x => x.VehicleRef == VehicleItem.VehicleRef);
                     }
                     break;
 

@@ -41,15 +41,15 @@ namespace QuaraRex.Views.Custormer.Control
 
         public void Apply()
         {
-            CustomerDetail found = NewCustomer;
+            CustomerDetail customer = NewCustomer;
 
             // A new record gets a reference before saving. An existing reference is kept.
-            if(string.IsNullOrEmpty(found.CustomerRef)) 
-                CustomerRef = found.CustomerRef = _customerDB.NewCustomerRef();
+            if(string.IsNullOrEmpty(customer.CustomerRef)) 
+                CustomerRef = customer.CustomerRef = _customerDB.NewCustomerRef();
 
             // The id SetItem returns replaces ID, so a newly inserted record is matched by its
             // stored id afterwards.
-            ID = _customerDB.SetItem(found);
+            ID = _customerDB.SetItem(customer);
             DatabaseInterface.DatabaseFactory.Model<CustomerDetails>().GetItemAsync();
 
             // The just-saved record becomes the baseline for HasChanged.
@@ -63,34 +63,34 @@ namespace QuaraRex.Views.Custormer.Control
             // reads no stale customer.
             _customerItem = null;
 
-            var f = item as CustomerDetail;
+            var customer = item as CustomerDetail;
             // The item may be a CustomerDetail or a customer reference string. If nothing is
             // found, the form starts as a blank new customer.
             if (item is string)
-                f = _customerDB.GetItems().FirstOrDefault(x => x.CustomerRef == item.ToString());
+                customer = _customerDB.GetItems().FirstOrDefault(x => x.CustomerRef == item.ToString());
 
-            if (f == null) f = new CustomerDetail();
+            if (customer == null) customer = new CustomerDetail();
 
-            ID = f.ID;
-            CustomerRef = f.CustomerRef;
-            Firstname = f.FirstName;
-            Surname = f.Surname;
-            Address = f.Address;
-            PostCode = f.PostCode;
-            Telephone = f.Telephone;
-            Fax = f.Fax;
-            WorkPhone = f.WorkPhone;
-            Mobile = f.Mobile;
-            ContactName = f.ContactName;
-            E_Mail = f.E_Mail;
+            ID = customer.ID;
+            CustomerRef = customer.CustomerRef;
+            Firstname = customer.FirstName;
+            Surname = customer.Surname;
+            Address = customer.Address;
+            PostCode = customer.PostCode;
+            Telephone = customer.Telephone;
+            Fax = customer.Fax;
+            WorkPhone = customer.WorkPhone;
+            Mobile = customer.Mobile;
+            ContactName = customer.ContactName;
+            E_Mail = customer.E_Mail;
 
-            SendEmail = f.SendEMail;
-            SendSMS = f.SendSMS;
-            SendLetter = f.SendLetter;
+            SendEmail = customer.SendEMail;
+            SendSMS = customer.SendSMS;
+            SendLetter = customer.SendLetter;
             
             // Set last: while the fields are filled, _customerItem is still null, so the
             // contact-name rule applies to every load.
-            _customerItem = f;
+            _customerItem = customer;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace QuaraRex.Views.Custormer.Control
             var vehicletView = new  Vehicle.VehicleDetailView();
 
             vehicletView.DataModel.UpdateView(vehicle.VehicleItem);
-            vehicletView.Owner = (Window)App.MainForm;
+            vehicletView.Owner = App.MainForm;
             if ( vehicletView.ShowDialog() == true)
             {
                 // The row is refreshed only when the dialog is accepted; cancelling leaves the old

@@ -48,10 +48,10 @@ namespace QuaraRex.Views.ScheduleAppointment.Controls
 
                 // Matches the customer either by reference or by the reference built from the
                 // customer ID; rows without a contact name are left out.
-                var custRed = _customerDetails.FirstOrDefault(x =>
+                var customer = _customerDetails.FirstOrDefault(x =>
                     x.CustomerRef == workItem.CustomerRef ||
                     x.CustomerRef == CustomerDetails.CustomerRef(workItem.CustomerID));
-                if (!string.IsNullOrEmpty(custRed?.ContactName))
+                if (!string.IsNullOrEmpty(customer?.ContactName))
                 {
                     _progressItems.Add(
                         new WorkInProgressItem(workItem)

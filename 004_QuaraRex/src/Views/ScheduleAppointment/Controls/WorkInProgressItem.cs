@@ -33,7 +33,7 @@ namespace QuaraRex.Views.ScheduleAppointment.Controls
         {
             VehicleRepair.VehicleRepairDetails invoiceViewDisplay = new VehicleRepair.VehicleRepairDetails();
             invoiceViewDisplay.Owner = System.Windows.Application.Current.MainWindow;
-            ((ViewModel)invoiceViewDisplay.DataModel).UpdateView(WorkItem);
+            invoiceViewDisplay.DataModel.UpdateView(WorkItem);
             // The display fields are refreshed from the dialog's work item only when the dialog
             // returns true; paid status is read back on every close, because it can change either
             // way.

@@ -75,7 +75,7 @@ namespace QuaraRex.Views.Vehicle.Control
         {
             SelectCustormerView selectCustormerView = new SelectCustormerView();
 
-            selectCustormerView.Owner = (Window)App.MainForm;
+            selectCustormerView.Owner = App.MainForm;
 
             var result = selectCustormerView.ShowDialog();
 

@@ -21,16 +21,16 @@ namespace QuaraRex.Views.VehicleRepair.Control
             _open = open;
             _workDetailDB = DatabaseFactory.Model<WorkDetails>();
             Dictionary<string, WorkDetail> data = new Dictionary<string, WorkDetail>();
-            WorkDetail[] vehicles = _workDetailDB.Data.Where(x => x.VehicleRef == vehicle.VehicleRef).ToArray();
-            foreach (WorkDetail v in vehicles)
+            WorkDetail[] workDetails = _workDetailDB.Data.Where(x => x.VehicleRef == vehicle.VehicleRef).ToArray();
+            foreach (WorkDetail work in workDetails)
             {
                 // Several rows can share a work number; later rows overwrite earlier ones so each
                 // job appears once, taking the last row read.
-                data[v.WorkNumber] = v;
+                data[work.WorkNumber] = work;
             }
-            foreach (WorkDetail v in data.Values)
+            foreach (WorkDetail work in data.Values)
             {
-                Add(new VehicleRepairItem(v, _vehicle) {Open = open });
+                Add(new VehicleRepairItem(work, _vehicle) {Open = open });
             }
         }
 
