@@ -77,7 +77,7 @@ namespace CynoRel
 
             DataTableContext = new DataTableCtrlModel();
 
-            var skins = DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault();
+            var firstSkin = DatabaseFactory.Model<SkinLayouts>().Data.FirstOrDefault();
 
             // Default page size is A4s; if PageLayout.Collection has no A4s entry this is null.
             PageSizeItem = PageSizeSource.FirstOrDefault(x => x.Page == PageLayout.A4s);
@@ -86,7 +86,7 @@ namespace CynoRel
             // handler keeps this model alive.
             PropertyCollection.SelectionChanged += OnSelectionChanged;
 
-            if (skins== null)
+            if (firstSkin== null)
                 return;
 
             PageLayoutList = new ObservableCollection<ScriptTreeRootNode>(ScriptCollection.Instance.Create(DatabaseFactory.Model<SkinLayouts>()));
@@ -164,10 +164,7 @@ namespace CynoRel
                         break;
 
                     case "PageSizeItem":
-                        var page = PageSizeItem;
-                        // PageSizeItem is read once so PageSize and the redraw use the same
-                        // selection.
-                        PageSize = page.Page;
+                        PageSize = PageSizeItem.Page;
 
                             if (PageLayoutItem != null)
                                 ShowSelectedView(PageLayoutItem.Control.View);
@@ -187,12 +184,12 @@ namespace CynoRel
                     // Builds one number per line, starting at 0: Lines = 3 gives "0\n1\n2\n". Zero
                     // or a negative count gives an empty string.
                     case "Lines":
-                        var sbLines  = string.Empty;
+                        var lineNumbers  = string.Empty;
                         for (int i = 0; i < Lines; i++)
                         {
-                            sbLines += string.Format("{0}\n", i);
+                            lineNumbers += string.Format("{0}\n", i);
                         }
-                        LineNumbers = sbLines;
+                        LineNumbers = lineNumbers;
                         break;
 
                     default:
@@ -439,8 +436,6 @@ namespace CynoRel
         /// </summary>
         void ShowView()
         {
-            var view = PageLayoutItem.Control.Model.Content;
-
             // Compile errors land in PageLayoutItem.Error, checked next; the dialog is skipped
             // when there is any.
             PageLayoutItem.Control.Model.Create(true, CScript, PageLayoutItem.Control.Model.CScriptItems);

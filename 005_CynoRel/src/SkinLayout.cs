@@ -156,8 +156,7 @@ namespace CynoRel
 						// first byte.
 						memStream.Write(arrBytes, 0, arrBytes.Length);
 						memStream.Seek(0, SeekOrigin.Begin);
-						var obj = binForm.Deserialize(memStream);
-						value = (T)obj;
+						value = (T)binForm.Deserialize(memStream);
 					}
 				}
 				catch (Exception)

@@ -182,7 +182,7 @@ namespace CynoRel.Script
 
                 // Loaded from bytes, not from the path, so the file is not locked and the next
                 // compile can overwrite it.
-                Type[] types = Assembly.Load(loadFile(FullPath())).GetTypes().Clone() as Type[];
+                Type[] types = Assembly.Load(loadFile(FullPath())).GetTypes();
 
                 foreach (var item in types)
                 {
