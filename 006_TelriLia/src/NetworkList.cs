@@ -28,7 +28,7 @@ namespace TelriLia
         {
             // The list starts with whatever the shared AvailableComputers instance already holds,
             // before the first timer tick.
-            AddRange(_driveStatus);
+            AddRange(_availableComputers);
 
             // The DispatcherTimer ticks on the dispatcher of the thread that first reads List. The
             // first check runs after 500 ms, and later checks run every 2 s (set after each
@@ -66,12 +66,12 @@ namespace TelriLia
             // that check restarts it when it ends, so no second check runs beside it.
             _dispatcherTimer.Stop();
             // A check still running on a worker thread refills this list under the same lock.
-            lock (_driveStatus)
+            lock (_availableComputers)
             {
                 Clear();
-                _driveStatus.ClearList();
+                _availableComputers.ClearList();
                 // Null entries are never copied into this list, here or in CheckNetworkStatus.
-                AddRange(_driveStatus.Where(x => x != null));
+                AddRange(_availableComputers.Where(x => x != null));
             }
             ChangeStatus?.Invoke(this, new NetworkArg(true));
             if (!_isChecking)
@@ -97,10 +97,10 @@ namespace TelriLia
                 await Task.Factory.StartNew(() =>
                 {
                     // Check if the found list matches the new computers
-                    var query = _driveStatus.Where(x => x != null);
+                    var query = _availableComputers.Where(x => x != null);
                     bool changed;
                     // Compare and save the new list under the lock ClearList takes
-                    lock (_driveStatus)
+                    lock (_availableComputers)
                     {
                         // Only the count is compared. A different set of computers with the same
                         // count is reported as unchanged.
@@ -129,7 +129,7 @@ namespace TelriLia
                     if (_dispatcherTimer.Interval.Seconds>1)
                     {
                         // Get the status after the list is set
-                        _driveStatus.GetStatus();
+                        _availableComputers.GetStatus();
                     }
                 });
             }
@@ -174,7 +174,7 @@ namespace TelriLia
         /// <summary>
         ///     The available computers on the network
         /// </summary>
-        private static readonly AvailableComputers _driveStatus = new AvailableComputers();
+        private static readonly AvailableComputers _availableComputers = new AvailableComputers();
         #endregion
     }
     #endregion
